@@ -1,0 +1,63 @@
+using System;
+using System.Collections.Generic;
+using MoreMountains.NiceVibrations;
+using Sirenix.OdinInspector;
+using UnityEngine;
+
+/// <summary>
+/// Builds one button per game mode and starts a match once the coin check passes.
+/// </summary>
+public class GameModePage : SerializedMonoBehaviour
+{
+    public GameModeItem gameModeItem;
+    public Transform itemsRoot;
+
+    public Dictionary<string, Sprite> gameModeImages;
+
+
+    public void Start()
+    {
+        Setup();
+    }
+    public void Setup()
+    {
+        var gameModes = Singleton<MainMenuManager>.Instance.gameData.gameModes;
+        for (int i = 0; i < gameModes.Length; i++)
+        {
+            var thisG = Instantiate(gameModeItem, itemsRoot);
+            // Every mode type must be a key in gameModeImages, or the lookup throws.
+            thisG.Setup(gameModeImages[gameModes[i].type], gameModes[i].coin, i, StartThisGameMode);
+        }
+    }
+
+    public void StartThisGameMode(int index)
+    {
+        // Zero coins blocks every mode, free ones included. Otherwise the mode's cost is compared
+        // unsigned against the balance.
+        if (Singleton<MainMenuManager>.Instance.gameData.myProfile.coin==0 ||  (ulong)Singleton<MainMenuManager>.Instance.gameData.gameModes[index].coin > Singleton<MainMenuManager>.Instance.gameData.myProfile.coin)
+        {
+            Singleton<MainMenuManager>.Instance.popup.Setup("YOU DONT HAVE ENOUGHE COIN!", null, null);
+            return;
+        }
+        // Only mode 0 asks for confirmation. Declining sends nothing and stays on this page.
+        if (index == 0)
+        {
+            Singleton<MainMenuManager>.Instance.popup.Setup("ARE YOU SHURE?",
+            () =>
+            {
+                Singleton<MainMenuManager>.Instance.SocketReference.Emit("startMatch", new JSONObject(JsonUtility.ToJson(new StartMatchM(){modeIndex=index})));
+                Singleton<MainMenuManager>.Instance.GoToSearchPage();
+            },null);
+            return;
+        }
+        // Emits startMatch with the mode index before moving to the search page.
+        Singleton<MainMenuManager>.Instance.SocketReference.Emit("startMatch", new JSONObject(JsonUtility.ToJson(new StartMatchM(){modeIndex=index})));
+        Singleton<MainMenuManager>.Instance.GoToSearchPage();
+    }
+}
+
+[System.Serializable]
+public class StartMatchM
+{
+    public int modeIndex;
+}

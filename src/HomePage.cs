@@ -1,0 +1,33 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+public class HomePage : MonoBehaviour
+{
+	public void OnNewsClick()
+	{
+		Singleton<DropDownMessage>.Instance.AddMassage("There is no new news!", "", null);
+	}
+
+	public void GoToShop()
+	{
+		Singleton<MainMenuManager>.Instance.GoToPage("Shop");
+	}
+
+	/// <summary>
+	/// The Loading page is shown before the MyClub scene load begins.
+	/// </summary>
+	public void GoToMyClub()
+	{
+		Singleton<MainMenuManager>.Instance.GoToPage("Loading");
+		SceneManager.LoadScene("MyClub");
+	}
+
+	public void Exit()
+	{
+		Singleton<MainMenuManager>.Instance.popup.Setup(
+			"Do you want to exit game?",
+			() => Application.Quit()
+		);
+	}
+}

@@ -1,0 +1,15 @@
+using Project.Utility;
+using UnityEngine;
+
+namespace Project.Managers
+{
+    public class ApplicationManager : Singleton<ApplicationManager>
+    {
+        public void Start()
+        {
+            Singleton<SceneManagementManager>.Instance.LoadLevel("MainMenu", (levelName) =>
+            {
+            }, false);
+        }
+    }
+}

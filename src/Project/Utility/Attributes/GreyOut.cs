@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Project.Utility.Attributes
+{
+    public class GreyOut : PropertyAttribute
+    {
+        public GreyOut()
+        {
+        }
+    }
+}
