@@ -28,7 +28,7 @@ public class CrashTest : MonoBehaviour
     {
         print("firebase message Received");
         print("raw data: " + e.Message.RawData);
-        print("data" + e.Message.Data.ToJson());
+        print("data" + HelperMethods.ObjToJson(e.Message.Data));
     }
 
     void FirebaseMessaging_TokenReceived(object sender, TokenReceivedEventArgs e)

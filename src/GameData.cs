@@ -97,7 +97,7 @@ public class GameData : SerializedMonoBehaviour
 	/// </summary>
 	/// <param name="profile">Profile.</param>
 	/// <param name="teamMembersData">Team members data.</param>
-	public void SetProfileData(ProfileM profile, List<TeamMemberM> teamMembersData)
+	public void SetProfileData(ProfileM profile, List<TeamMemberM> teamMembersData = null)
 	{
 		// With no member list, the previous team data is carried over so a profile refresh does
 		// not lose it.

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using MoreMountains.NiceVibrations;
 using Sirenix.OdinInspector;
 using UnityEngine;
 

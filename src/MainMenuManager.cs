@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
-using UnityEngine.Android;
 
 using UnityEngine.SceneManagement;
 using SocketIO;
@@ -56,6 +55,7 @@ public class MainMenuManager : UiManager<MainMenuManager>
     /// </summary>
     private void Awake()
     {
+        onSuccessLogin += AfterFirstSceneLoadReserveActions.RunActions;
         networkInstance = FindObjectOfType<NetworkController>();
         if (networkInstance == null)
         {

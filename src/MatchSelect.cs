@@ -170,3 +170,9 @@ public class MatchSelect : MonoBehaviour
         }
     }
 }
+
+[System.Serializable]
+public class SelectMatchTmM
+{
+    public int tmIndex;
+}

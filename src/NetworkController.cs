@@ -21,11 +21,26 @@ public class NetworkController : MonoBehaviour
     [SerializeField]
     GameObject testConnection;
 
+    // REST base link of each connection, beside its socket url.
+    [SerializeField]
+    string localRestLink;
+
+    [SerializeField]
+    string remoteRestLink = "http://203.0.113.11:3002/api/v1/";
+
+    [SerializeField]
+    string testRestLink = "http://203.0.113.10:3002/api/v1/";
+
     public static NetworkController Instance;
 
     public bool IsTest
     {
         get { return isTest; }
+    }
+
+    public string RestLink
+    {
+        get { return isLocal ? localRestLink : isTest ? testRestLink : remoteRestLink; }
     }
 
     private void Awake()

@@ -1,3 +1,4 @@
+using SocketIO;
 using UnityEngine;
 using TMPro;
 using UnityEngine.UI;

@@ -17,7 +17,7 @@ public class SocketTeseter : MonoBehaviour
     [SerializeField] GameObject loading;
     [SerializeField] GameData gameData;
     [SerializeField] Button loginButton;
-    [SerializeField] LanveLix.Profile.LoginManager loginManager;
+    [SerializeField] FentavelAR.Profile.LoginManager loginManager;
     [SerializeField] Button sellLastPlayerButton;
 
     private void Start()

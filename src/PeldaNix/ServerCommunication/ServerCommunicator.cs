@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
-using peldaNix.Requests;
 using Newtonsoft.Json;
 using UnityEngine;
-using static RequestDataHandler;
 
 namespace PeldaNix.ServerCommunication
 {
@@ -37,12 +35,10 @@ namespace PeldaNix.ServerCommunication
 
         #region RequestProperties
 
-        static string serverRestLink = NetworkController.Instance.IsTest ?
-           "http://203.0.113.10:3002/api/v1/"
-           : "http://203.0.113.11:3002/api/v1/";
+        static string serverRestLink => NetworkController.Instance.RestLink;
 
-        static string updateLink = serverRestLink + "applicationsVersion/update/";
-        static string getStaffUrl = serverRestLink + "cards/importedCards/";
+        static string updateLink => serverRestLink + "applicationsVersion/update/";
+        static string getStaffUrl => serverRestLink + "cards/importedCards/";
 
         #endregion
 

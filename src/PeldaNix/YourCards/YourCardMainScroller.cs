@@ -2,13 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Com.TheFallenGames.OSA.Core;
-using Com.TheFallenGames.OSA.Util;
 using Com.TheFallenGames.OSA.CustomParams;
 using UnityEngine;
 using PeldaNix.ServerCommunication;
 using UnityEngine.UI;
-using Com.TheFallenGames.OSA.DataHelpers;
-using RTLTMPro;
 
 
 namespace peldaNix.YourCards

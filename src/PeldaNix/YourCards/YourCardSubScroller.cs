@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Com.TheFallenGames.OSA.Core;
 using Com.TheFallenGames.OSA.CustomParams;
-using Com.TheFallenGames.OSA.Util;
 using UnityEngine;
 using UnityEngine.UI;
 

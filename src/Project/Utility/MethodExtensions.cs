@@ -11,7 +11,7 @@ namespace Project.Utility
 
         public static float TwoDecimals(this float Value)
         {
-            return (Mathf.Round(Value * 1000) / 1000.0f);
+            return (Mathf.Round(Value * 100) / 100.0f);
         }
     }
 }

@@ -1,0 +1,9 @@
+public enum ScoreParams
+{
+    DEFENDING,
+    PHYSICALITY,
+    PASSING,
+    PACE,
+    DRIBLING,
+    SHOOTING
+}
