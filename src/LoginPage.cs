@@ -80,8 +80,8 @@ public class SingInPage : MonoBehaviour
 		// The id is stored here without PlayerPrefs.Save, so it is written only when Unity next
 		// saves prefs.
 		PlayerPrefs.SetString("playerID", Project.Networking.NetworkClient.ClientID);
-		Singleton<MainMenuManager>.Instance.OnSuccessLogin();
 		Singleton<MainMenuManager>.Instance.gameData.botNewsText = loginInfo.botNews;
+		Singleton<MainMenuManager>.Instance.OnSuccessLogin();
 		this.gameObject.SetActive(false);
 	}
 

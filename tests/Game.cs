@@ -17,13 +17,14 @@ public sealed class Game : IDisposable
 {
     public const float Frame = 0.05f;
     public readonly string Url;
-    public readonly string DataFolder;
-    readonly Process server;
+    public string DataFolder;
+    readonly int port;
+    Process server;
     public readonly List<string> Log = new List<string>();
 
     public Game(string dataFolder = null, string google = null, Dictionary<string, string> serverSettings = null, bool start = true)
     {
-        int port = FreePort();
+        port = FreePort();
         Url = "http://127.0.0.1:" + port;
         server = StartServer(port, serverSettings);
         DataFolder = dataFolder ?? Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
@@ -81,6 +82,19 @@ public sealed class Game : IDisposable
     {
         for (float t = 0; t < gameSeconds; t += Frame) Engine.Step(Frame);
     }
+
+    /// <summary>A new launch of the game: prefs saved as on quit, scenes rebuilt, scene 0 loaded.</summary>
+    public void Restart(string dataFolder = null)
+    {
+        PlayerPrefs.Save();
+        Engine.Reset();
+        Engine.DataFolder = DataFolder = dataFolder ?? DataFolder;
+        Scenes.Register();
+        Engine.LoadFirstScene();
+    }
+
+    public void StopServer() => server.Kill();
+    public void StartServer(Dictionary<string, string> settings = null) => server = StartServer(port, settings);
 
     public static T Find<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>();
     public static MainMenuManager Menu => MainMenuManager.Instance;
