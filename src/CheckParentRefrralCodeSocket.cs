@@ -14,7 +14,7 @@ public class CheckParentRefrralCodeSocket : MonoBehaviour
     void Start()
     {
         socket = FindObjectOfType<NetworkClient>();
-        socket.On("setParentRefrralCode",HandleRespond);
+        socket.On("setParentRefrralCodeResponse",HandleRespond);
     }
 
     void Update()
