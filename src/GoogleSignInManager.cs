@@ -95,8 +95,8 @@ public class GoogleSignInManager : MonoBehaviour
 		Google.GoogleSignIn.Configuration = configuration;
 		Google.GoogleSignIn.Configuration.UseGameSignIn = false;
 		Google.GoogleSignIn.Configuration.RequestIdToken = true;
-		// ContinueWith may run the continuation off Unity's main thread.
-		GoogleSignIn.DefaultInstance.SignIn().ContinueWith(OnAuthenticationFinished);
+		// The continuation runs on Unity's main thread, where this is called.
+		GoogleSignIn.DefaultInstance.SignIn().ContinueWith(OnAuthenticationFinished, TaskScheduler.FromCurrentSynchronizationContext());
 	}
 	internal void OnAuthenticationFinished(Task<GoogleSignInUser> task)
 	{
@@ -173,7 +173,7 @@ public class GoogleSignInManager : MonoBehaviour
 
 		gameData.myProfile.email = this.email;
 		// Finishes as successful whatever the referral reply says; the result is ignored.
-		Singleton<MainMenuManager>.Instance.gameData.SetParentReferralCode(refCode, (bool _, string __) =>
+		gameData.SetParentReferralCode(refCode, (bool _, string __) =>
 		{
 			this.onFinish.Invoke(true);
 			Destroy(this.gameObject);

@@ -29,11 +29,11 @@ public class SelectProfileImage : MonoBehaviour
         for (int i = 0; i < images.Count; i++)
         {
             ProfileImageItem thisI = Instantiate(imageItem, root);
-            bool isLock = false;
-            // An index found in ownedItems is passed on as isLock true.
+            bool isLock = true;
+            // An index found in ownedItems is not locked.
             if (ownedItems.Contains(i))
             {
-                isLock = true;
+                isLock = false;
             }
             thisI.Setup(images[i], i, isLock, OnItemClick);
             if (i == selectedItem)

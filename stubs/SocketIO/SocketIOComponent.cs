@@ -121,7 +121,9 @@ namespace SocketIO
 			var s = socket;
 			socket = null;
 			lock (outbox) connected = false;
-			if (s != null) Task.Run(() => s.DisconnectAsync()).ContinueWith(_ => s.Dispose());
+			if (s == null) return;
+			s.Options.Reconnection = false; // a reconnect after Dispose would crash the process
+			Task.Run(() => s.DisconnectAsync()).ContinueWith(_ => s.Dispose());
 		}
 
 		void OnDestroy() { Close(); }

@@ -1,0 +1,35 @@
+// MainMenu's account part: the leaderboard page (reached from Home) with its row prefab and own row,
+// and the header's profile button. Profile, LoginManager and DailyCoinPage are in Scenes.cs.
+using UnityEngine;
+
+public static partial class Scenes
+{
+    static partial void AddAccount()
+    {
+        var m = menu;
+        Button("Profile", m.header.transform, m.header.GoToProfile);
+        Button("Leaderboard", m.homePage.transform, () => m.GoToPage("Leaderboard"));
+
+        // The column titles stand first and the own row second, so the row of rank r is child r + 1.
+        var board = Page("Leaderboard").AddComponent<LeaderBoardPage>();
+        var content = Node("Content", board.transform).transform;
+        Node("Titles", content);
+        Set(board, "contentsTransform", content);
+        Set(board, "myRow", BoardRow("MyRow", content));
+        Set(board, "prefab", Engine.MakeAsset(() => BoardRow("LeaderBoardRaw", null)));
+        Button("Back", board.transform, m.UI_Back);
+    }
+
+    static LeaderBoardRaw BoardRow(string name, Transform parent)
+    {
+        var row = Add<LeaderBoardRaw>(name, parent);
+        foreach (var viewer in new[] { "nameViewer", "mainPointViewer", "divPointViewer", "countryPointViewer", "cityPointViewer" })
+        {
+            var item = Add<LeaderBoardItem>(viewer, row.transform);
+            Set(item, "mainTextHolder", Text("Main", item.transform));
+            Set(item, "subTextHolder", Text("Sub", item.transform));
+            Set(row, viewer, item);
+        }
+        return row;
+    }
+}
