@@ -40,17 +40,10 @@ public static partial class Scenes
         Button("Formation", stadiumPage, () => club.GoToPage("FormationPage"));
         Button("Back", stadiumPage, club.UI_Back);
         Button("Back", Page("academyPage").transform, club.UI_Back);
-        ClubFormationPage();
+        MakeFormationPage("FormationPage");
 
         club.gameHeader = club.header = MakeHeader(canvas);
-        club.header.gameObject.SetActive(true);
-
-        var drop = Add<DropDownMessage>("DropDownMessage", canvas);
-        var dropPanel = Node("Panel", drop.transform, false);
-        Set(drop, "panel", dropPanel);
-        Set(drop, "messageText", Label("Message", dropPanel.transform));
-        Set(drop, "titleText", Label("Title", dropPanel.transform));
-        club.profile = MakeProfile(drop);
+        club.profile = MakeProfile(MakeDropDown());
         club.loginManager = MakeLoginManager();
     }
 
@@ -63,48 +56,5 @@ public static partial class Scenes
         target.maxDistance = max;
         target.panelTitle = panel;
         return target;
-    }
-
-    /// <summary>The formation page of the stadium: eleven members on the pitch, a row and a layout per formation.</summary>
-    static void ClubFormationPage()
-    {
-        var page = Page("FormationPage").AddComponent<FormationPage>();
-        var t = page.transform;
-        page.currentFormationText = Label("Formation", t);
-        page.currentPosRoot = Node("Layout", t);
-        page.allTeamsObj = Add<AllTeamMembersPage>("AllTeamMembers", t);
-        Button("Close", page.allTeamsObj.transform, page.allTeamsObj.UI_Close);
-        Set(page, "setFormationButton", Button("Apply", t, page.UI_ApplyFormation));
-        Button("Close", t, page.CloseFormation);
-        page.groundTeamMembers = Enumerable.Range(0, 11).Select(i =>
-        {
-            var tm = Add<FormationTm>("Member" + i, t);
-            tm.button = tm.gameObject.AddComponent<UnityEngine.UI.Button>();
-            tm.NameText = Label("Name", tm.transform);
-            tm.selectContainer = Node("Selected", tm.transform, false);
-            return tm;
-        }).ToList();
-        string[] formations = { "4-4-2", "4-3-3", "3-5-2" };
-        page.formationListRows = formations.Select(f =>
-        {
-            var row = Add<FormationListRow>(f, t);
-            row.thisFormation = f;
-            row.formationText = Label("Formation", row.transform);
-            row.numberText = Label("Number", row.transform);
-            row.button = row.gameObject.AddComponent<UnityEngine.UI.Button>();
-            row.selectContainer = Node("Selected", row.transform, false);
-            return row;
-        }).ToList();
-        page.formationPoses = formations.ToDictionary(f => f, f => Engine.MakeAsset(() =>
-        {
-            var pos = Add<FormationPos>(f, null);
-            pos.posiotions = Enumerable.Range(0, 11).Select(i =>
-            {
-                var slot = Node("Slot" + i, pos.transform).transform;
-                slot.localPosition = new Vector3(i % 4 * 100, i / 4 * 150, 0);
-                return slot;
-            }).ToList();
-            return pos;
-        }));
     }
 }

@@ -17,10 +17,10 @@ public static partial class Scenes
     /// <summary>The server stand-in's formation names (stubs/server/data.json).</summary>
     static readonly string[] formations = { "4-4-2", "4-3-3", "3-5-2" };
 
-    static partial void AddTeam()
+    /// <summary>A formation page: ground members, a row and a layout per formation, and its team page.</summary>
+    static FormationPage MakeFormationPage(string name)
     {
-        var m = menu;
-        var formation = Page("Formation").AddComponent<FormationPage>();
+        var formation = Page(name).AddComponent<FormationPage>();
         var t = formation.transform;
         formation.formationPoses = formations.ToDictionary(f => f, MakeLayout);
         var pitch = Node("Pitch", t).transform;
@@ -38,12 +38,20 @@ public static partial class Scenes
         Button("Close", t, formation.CloseFormation);
 
         var team = formation.allTeamsObj = Add<AllTeamMembersPage>("AllTeamMembers", t);
+        Button("Close", team.transform, team.UI_Close);
+        return formation;
+    }
+
+    static partial void AddTeam()
+    {
+        var m = menu;
+        var formation = MakeFormationPage("Formation");
+        var team = formation.allTeamsObj;
         var teamList = Add<ShowTeamMembersList>("List", team.transform);
         teamList.itsMyTeam = true;
         teamList.root = Node("Rows", teamList.transform).transform;
         teamList.row = Engine.MakeAsset(() => Fill(Add<CellTMRow>("CellTMRow", null)));
         teamList.showTeamMember = MakePlayerCard(team.transform);
-        Button("Close", team.transform, team.UI_Close);
 
         var vs = menu.vsPage;
         if (vs != null)
