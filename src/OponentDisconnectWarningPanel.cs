@@ -11,7 +11,7 @@ public class OponentDisconnectWarningPanel : MonoBehaviour
 
     public void Init(int time)
     {
-        waitTime = time / 1000;
+        waitTime = time / 1000f;
     }
 
     void Update()

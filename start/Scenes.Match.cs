@@ -1,0 +1,140 @@
+// Matchmaking pages of MainMenu (game modes, search, VS page) and the "Match" scene.
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.UI.Extensions;
+
+public static partial class Scenes
+{
+    static partial void AddMatchmaking()
+    {
+        var modes = Page("GameModePage").AddComponent<GameModePage>();
+        modes.itemsRoot = Node("Items", modes.transform).transform;
+        modes.gameModeImages = new[] { "classic", "free", "pro" }.ToDictionary(t => t, t => Blank("mode-" + t));
+        modes.gameModeItem = Engine.MakeAsset(() =>
+        {
+            var item = Add<GameModeItem>("GameModeItem", null);
+            item.button = item.gameObject.AddComponent<Button>();
+            item.image = Picture("Image", item.transform);
+            item.coinText = Label("Coin", item.transform);
+            return item;
+        });
+
+        Label("Searching", Page("SearchMatchPage").transform).text = "SEARCHING...";
+
+        var vs = menu.vsPage = Page("VsPage").AddComponent<VSPage>();
+        var t = vs.transform;
+        vs.gameData = gameData;
+        vs.dropDown = canvas.GetComponentsInChildren<DropDownMessage>(true)[0];
+        vs.loading = Node("Loading", t, false);
+        vs.timer = Picture("Timer", t);
+        vs.timeText = Label("Time", t);
+        vs.myTeamNameText = Label("MyTeamName", t);
+        vs.oTeamNameText = Label("OTeamName", t);
+        vs.myCapitainBody = Picture("MyCaptainBody", t);
+        vs.myCapitainBodyHead = Picture("MyCaptainHead", t);
+        vs.oCapitainBody = Picture("OCaptainBody", t);
+        vs.oCapitainBodyHead = Picture("OCaptainHead", t);
+        vs.myShirtScroll = Add<ScrollSnap>("MyShirts", t);
+        vs.myShirtsRoot = Node("Content", vs.myShirtScroll.transform).transform;
+        vs.myShirtTarget = Node("Target", vs.myShirtScroll.transform).transform;
+        vs.oShirtScroll = Add<ScrollSnap>("OShirts", t);
+        vs.oShirtsRoot = Node("Content", vs.oShirtScroll.transform).transform;
+        vs.oShirtTarget = Node("Target", vs.oShirtScroll.transform).transform;
+        vs.shirtItem = Engine.MakeAsset(() => MakeShirt("VSShirtItem"));
+        vs.emptyShirtItem = Engine.MakeAsset(() => MakeShirt("EmptyShirtItem"));
+        Button("Formation", t, vs.GoToFormation);
+
+        var list = vs.oTeamList = Add<ShowTeamMembersList>("OTeamList", t);
+        list.root = Node("Rows", list.transform).transform;
+        list.row = Engine.MakeAsset(() =>
+        {
+            var row = Add<CellTMRow>("CellTMRow", null);
+            row.button = row.gameObject.AddComponent<Button>();
+            row.numberText = Label("Number", row.transform);
+            row.NameText = Label("Name", row.transform);
+            row.selectContainer = Node("Selected", row.transform, false);
+            return row;
+        });
+    }
+
+    static VSShirtItem MakeShirt(string name)
+    {
+        var shirt = Add<VSShirtItem>(name, null);
+        shirt.image = Picture("Image", shirt.transform);
+        shirt.select = Node("Selected", shirt.transform, false);
+        shirt.lockIcon = Node("Lock", shirt.transform, false);
+        shirt.fadeEffect = shirt.gameObject.AddComponent<FadeEffect>();
+        return shirt;
+    }
+
+    // Match -----------------------------------------------------------------------------------
+
+    static partial void BuildMatch()
+    {
+        Add<Camera>("Main Camera", null);
+        var root = Add<Canvas>("Canvas", null).transform;
+        var manager = Add<MatchManager>("MatchManager", null);
+        manager.gameData = gameData;
+        manager.popup = MakePopup(root);
+        manager.uiPages = new Dictionary<string, GameObject>();
+
+        var select = manager.matchSelect = Add<MatchSelect>("MatchSelect", root);
+        var s = select.transform;
+        select.gameData = gameData;
+        select.timer = Node("Timer", s).transform;
+        select.timerFill = Picture("Fill", select.timer);
+        select.timerText = Label("Time", select.timer);
+        select.chanceTitle = (RectTransform)Node("ChanceTitle", s).transform;
+        select.chanceText = Label("Chance", select.chanceTitle);
+        select.cards = Enumerable.Range(0, 3).Select(i => MakeCard(s, () => select.OnCardClick(i))).ToArray();
+
+        var sound = Add<SoundManager>("SoundManager", null);
+        AudioClip Clip(string name) => AudioClip.Create(name, 44100, 1, 44100, false);
+        Set(sound, "happySounds", new List<AudioClip> { Clip("happy") });
+        Set(sound, "missedSounds", new List<AudioClip> { Clip("missed") });
+        Set(sound, "normalSounds", new List<AudioClip> { Clip("normal0"), Clip("normal1") });
+        Set(sound, "sootClip", Clip("shoot"));
+
+        var warning = manager.oponentDisconnectWarningPanel = Add<OponentDisconnectWarningPanel>("OponentDisconnectWarningPanel", root, false);
+        Set(warning, "timerText", Text("Time", warning.transform));
+        Set(warning, "progressImage", Picture("Progress", warning.transform));
+
+        var result = manager.gameResultPanel = Add<GameResultPanel>("GameResultPanel", root, false);
+        foreach (var field in new[] { "titleText", "scoreText", "entryText", "team1ShotOnTargetText", "team1ShotMissedText",
+            "team1PositioningText", "team2ShotOnTargetText", "team2ShotMissedText", "team2PositioningText" })
+            Set(result, field, Label(field, result.transform));
+        Button("BackToMenu", result.transform, result.UI_BackToMenu);
+    }
+
+    static TMCardsUi MakeCard(Transform parent, UnityEngine.Events.UnityAction onClick)
+    {
+        var card = Add<TMCardsUi>("Card", parent);
+        var t = card.transform;
+        card.transform.localScale = Vector3.zero;
+        card.gameData = gameData;
+        card.gameObject.AddComponent<Button>().onClick.AddListener(onClick);
+        card.cardBg = Picture("Background", t);
+        card.animContainer = (RectTransform)Node("Content", t).transform;
+        var c = card.animContainer.transform;
+        card.tmPhoto = Picture("Photo", c);
+        card.defaultImage = card.tmPhoto.sprite;
+        card.emptyAvatar = Node("EmptyAvatar", c, false);
+        card.totalScore = Label("TotalScore", c);
+        card.position = Label("Position", c);
+        card.lastName = Label("LastName", c);
+        card.foot = Label("Foot", c);
+        card.country = Label("Country", c);
+        card.gkStaticsContainer = Node("GkStatics", c, false);
+        card.normalMemeberStaticsContainer = Node("Statics", c);
+        var stats = card.normalMemeberStaticsContainer.transform;
+        card.pac = Label("PAC", stats);
+        card.dri = Label("DRI", stats);
+        card.sho = Label("SHO", stats);
+        card.def = Label("DEF", stats);
+        card.pas = Label("PAS", stats);
+        card.phy = Label("PHY", stats);
+        return card;
+    }
+}
