@@ -84,10 +84,7 @@ public class MatchTests
     /// <summary>Quits and starts again, still in the match.</summary>
     static void Restart()
     {
-        PlayerPrefs.Save();
-        Engine.Reset();
-        Scenes.Register();
-        Engine.LoadFirstScene();
+        game.Restart();
         Until(() => Menu != null && Menu.popup.gameObject.activeSelf);
         Assert.Equal("you are still in match, continue or loose?", Menu.popup.titleText.text);
     }
@@ -229,7 +226,7 @@ public class MatchTests
     [Fact]
     public void MatchDealsPicksPlaysSoundsAndShowsTheResult()
     {
-        using var _ = Start("VS_TIME_MS", "1500", "ROUNDS", "3");
+        using var _ = Start("VS_TIME_MS", "1500", "ROUNDS", "3", "PICK_TIME_MS", "2500");
         using var bot = new Bot(game.Url);
         Pair(bot, false, 2).editTime = 0.5f;
         var offers = new List<int[]>();
