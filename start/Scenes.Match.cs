@@ -48,15 +48,7 @@ public static partial class Scenes
 
         var list = vs.oTeamList = Add<ShowTeamMembersList>("OTeamList", t);
         list.root = Node("Rows", list.transform).transform;
-        list.row = Engine.MakeAsset(() =>
-        {
-            var row = Add<CellTMRow>("CellTMRow", null);
-            row.button = row.gameObject.AddComponent<Button>();
-            row.numberText = Label("Number", row.transform);
-            row.NameText = Label("Name", row.transform);
-            row.selectContainer = Node("Selected", row.transform, false);
-            return row;
-        });
+        list.row = Engine.MakeAsset(() => Fill(Add<CellTMRow>("CellTMRow", null)));
     }
 
     static VSShirtItem MakeShirt(string name)
@@ -110,31 +102,9 @@ public static partial class Scenes
 
     static TMCardsUi MakeCard(Transform parent, UnityEngine.Events.UnityAction onClick)
     {
-        var card = Add<TMCardsUi>("Card", parent);
-        var t = card.transform;
+        var card = MakeCardUi("Card", parent);
         card.transform.localScale = Vector3.zero;
-        card.gameData = gameData;
         card.gameObject.AddComponent<Button>().onClick.AddListener(onClick);
-        card.cardBg = Picture("Background", t);
-        card.animContainer = (RectTransform)Node("Content", t).transform;
-        var c = card.animContainer.transform;
-        card.tmPhoto = Picture("Photo", c);
-        card.defaultImage = card.tmPhoto.sprite;
-        card.emptyAvatar = Node("EmptyAvatar", c, false);
-        card.totalScore = Label("TotalScore", c);
-        card.position = Label("Position", c);
-        card.lastName = Label("LastName", c);
-        card.foot = Label("Foot", c);
-        card.country = Label("Country", c);
-        card.gkStaticsContainer = Node("GkStatics", c, false);
-        card.normalMemeberStaticsContainer = Node("Statics", c);
-        var stats = card.normalMemeberStaticsContainer.transform;
-        card.pac = Label("PAC", stats);
-        card.dri = Label("DRI", stats);
-        card.sho = Label("SHO", stats);
-        card.def = Label("DEF", stats);
-        card.pas = Label("PAS", stats);
-        card.phy = Label("PHY", stats);
         return card;
     }
 }
