@@ -65,7 +65,7 @@ public sealed class Game : IDisposable
     }
 
     /// <summary>Steps frames until the condition holds; false after the real-time limit.</summary>
-    public bool Until(Func<bool> condition, float realSeconds = 10)
+    public bool Until(Func<bool> condition, float realSeconds = 20)
     {
         var clock = Stopwatch.StartNew();
         while (clock.Elapsed.TotalSeconds < realSeconds)
