@@ -1,10 +1,8 @@
-using System.Collections.Concurrent;
+using Newtonsoft.Json.Linq;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using System.Text.Json;
 using System.Threading;
-using System.Threading.Tasks;
 using FentavelAR.Profile;
 using Firebase.Messaging;
 using TMPro;
@@ -69,7 +67,7 @@ public class AccountTests
         using var game = Game.SignedIn(google: "me@mail.example");
         var data = Game.Menu.gameData;
         string id = data.myProfile._id, code = data.myProfile.ownRefrralCode;
-        Click(OpenLogin(Guest(game.Url).GetProperty("ownRefrralCode").GetString()), "GoogleSignIn");
+        Click(OpenLogin(Guest(game.Url)["ownRefrralCode"].ToString()), "GoogleSignIn");
         Assert.True(game.Until(() => Game.Menu.uiPages["Home"].activeSelf && data.myProfile.coin == 5200));
         Assert.Equal(("me@mail.example", code, id), (data.myProfile.email, data.myProfile.ownRefrralCode, PlayerPrefs.GetString("playerID")));
         Assert.True(game.Until(() => Game.Menu.header.coinText.text == Utility.AbbrevateNumber(5200)));
@@ -79,7 +77,7 @@ public class AccountTests
     public void GoogleLoginToAnotherAccountReloadsAndSignsInAsIt()
     {
         using var game = Game.SignedIn(google: "other@mail.example");
-        string otherId = Guest(game.Url, email: "other@mail.example").GetProperty("_id").GetString();
+        string otherId = Guest(game.Url, email: "other@mail.example")["_id"].ToString();
         var (menu, data, network) = (Game.Menu, Game.Menu.gameData, Game.Menu.networkInstance);
         Click(OpenLogin(data.myProfile.ownRefrralCode), "GoogleSignIn");
         Assert.True(game.Until(() => menu == null && Game.Menu != null && Game.Menu.popup.titleText.text == "referral code accepted"));
@@ -117,7 +115,7 @@ public class AccountTests
     public void ReferralCodeIsSetOnceToAnotherPlayersCode()
     {
         using var game = Game.SignedIn();
-        string friend = Guest(game.Url).GetProperty("ownRefrralCode").GetString();
+        string friend = Guest(game.Url)["ownRefrralCode"].ToString();
         var data = Game.Menu.gameData;
         var answers = new List<(bool, string)>();
         void Send(string code) => data.SetParentReferralCode(code, (valid, reason) => answers.Add((valid, reason)));
@@ -241,28 +239,17 @@ public class AccountTests
         ((System.EventHandler<MessageReceivedEventArgs>)typeof(FirebaseMessaging).GetField("messageReceived", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null))(null, args);
     }
 
-    /// <summary>Guests of another device (a plain socket.io client); the last one's profile, bound to the email if given.</summary>
-    static JsonElement Guest(string url, int count = 1, string email = null) => Task.Run(async () =>
+    /// <summary>Guests of another device; the last one's profile, bound to the email if given.</summary>
+    static JObject Guest(string url, int count = 1, string email = null)
     {
-        var io = new SocketIOClient.SocketIO(url, new SocketIOClient.SocketIOOptions { Reconnection = false });
-        var replies = new BlockingCollection<JsonElement>();
-        foreach (var ev in new[] { "register", "signInResponse", "verifyEmailResult" })
-            io.On(ev, r => replies.Add(r.GetValue(0).Clone()));
-        await io.ConnectAsync();
-        Assert.True(replies.TryTake(out var profile, 5000));
-        for (int i = 0; i < count; i++)
-        {
-            await io.EmitAsync("signInPlayer", new { deviceId = "other", id = "" });
-            Assert.True(replies.TryTake(out var reply, 5000));
-            profile = reply.GetProperty("results");
-        }
+        using var bot = new Bot(url);
+        for (int i = 1; i < count; i++) bot.Emit("signInPlayer", new { deviceId = "bot", id = "" });
+        var profile = (JObject)bot.Wait("signInResponse", count)["results"];
         if (email != null)
         {
-            await io.EmitAsync("verifyEmail", new { email, token = "t" });
-            Assert.True(replies.TryTake(out var reply, 5000) && reply.GetProperty("valid").GetBoolean());
+            bot.Emit("verifyEmail", new { email, token = "t" });
+            Assert.True((bool)bot.Wait("verifyEmailResult")["valid"]);
         }
-        await io.DisconnectAsync();
-        io.Dispose();
         return profile;
-    }).Result;
+    }
 }

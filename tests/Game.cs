@@ -7,6 +7,10 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Threading;
+using System.Threading.Tasks;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
 using Debug = UnityEngine.Debug;
@@ -114,4 +118,32 @@ public sealed class Game : IDisposable
         try { server.Kill(); } catch (InvalidOperationException) { }
         server.Dispose();
     }
+}
+
+/// <summary>Another player (a plain socket.io client): signs in (new or as the id given) and keeps what arrives.</summary>
+public sealed class Bot : IDisposable
+{
+    readonly SocketIOClient.SocketIO socket;
+    readonly List<(string name, JObject data)> events = new();
+    public readonly JObject Profile;
+
+    public Bot(string url, string id = "")
+    {
+        socket = new(url, new() { Transport = SocketIOClient.Transport.TransportProtocol.WebSocket, Reconnection = false });
+        socket.OnAny((name, r) => { lock (events) events.Add((name, JObject.Parse(r.GetValue(0).GetRawText()))); });
+        Task.Run(socket.ConnectAsync).Wait();
+        // ConnectAsync can return before connecting.
+        for (int i = 0; i < 500 && !socket.Connected; i++) Thread.Sleep(10);
+        Emit("signInPlayer", new { deviceId = "bot", id });
+        Profile = (JObject)Wait("signInResponse")["results"];
+    }
+
+    public void Emit(string ev, object data) => Task.Run(() => socket.EmitAsync(ev, JsonConvert.SerializeObject(data))).Wait();
+    public JObject[] All(string name) { lock (events) return events.Where(e => e.name == name).Select(e => e.data).ToArray(); }
+    public JObject Wait(string name, int count = 1)
+    {
+        for (int i = 0; i < 500 && All(name).Length < count; i++) Thread.Sleep(10);
+        return All(name)[count - 1];
+    }
+    public void Dispose() => Task.Run(socket.DisconnectAsync).Wait();
 }

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
-using System.Threading.Tasks;
-using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Project.Networking;
 using TMPro;
@@ -15,34 +13,6 @@ using UI = UnityEngine.UI;
 /// <summary>Matchmaking, VS page and match scene; the opponent is a plain socket.io client.</summary>
 public class MatchTests
 {
-    /// <summary>The second player: signs in (new or as the id given) and keeps what arrives.</summary>
-    sealed class Bot : IDisposable
-    {
-        readonly SocketIOClient.SocketIO socket;
-        readonly List<(string name, JObject data)> events = new();
-        public readonly JObject Profile;
-
-        public Bot(string url, string id = "")
-        {
-            socket = new(url, new() { Transport = SocketIOClient.Transport.TransportProtocol.WebSocket, Reconnection = false });
-            socket.OnAny((name, r) => { lock (events) events.Add((name, JObject.Parse(r.GetValue(0).GetRawText()))); });
-            Task.Run(socket.ConnectAsync).Wait();
-            // ConnectAsync can return before connecting.
-            for (int i = 0; i < 500 && !socket.Connected; i++) Thread.Sleep(10);
-            Emit("signInPlayer", new { deviceId = "bot", id });
-            Profile = (JObject)Wait("signInResponse")["results"];
-        }
-
-        public void Emit(string ev, object data) => Task.Run(() => socket.EmitAsync(ev, JsonConvert.SerializeObject(data))).Wait();
-        public JObject[] All(string name) { lock (events) return events.Where(e => e.name == name).Select(e => e.data).ToArray(); }
-        public JObject Wait(string name, int count = 1)
-        {
-            for (int i = 0; i < 500 && All(name).Length < count; i++) Thread.Sleep(10);
-            return All(name)[count - 1];
-        }
-        public void Dispose() => Task.Run(socket.DisconnectAsync).Wait();
-    }
-
     static Game game;
 
     static Game Start(params string[] pairs)
