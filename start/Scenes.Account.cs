@@ -1,5 +1,5 @@
-// MainMenu's account part: the leaderboard page (reached from Home) with its row prefab and own row,
-// and the header's profile button. Profile, LoginManager and DailyCoinPage are in Scenes.cs.
+// MainMenu's account part: the leaderboard page (reached from Home) with its row prefab and own row.
+// Profile, LoginManager, DailyCoinPage and the header's profile button are in Scenes.cs.
 using UnityEngine;
 
 public static partial class Scenes
@@ -7,7 +7,6 @@ public static partial class Scenes
     static partial void AddAccount()
     {
         var m = menu;
-        Button("Profile", m.header.transform, m.header.GoToProfile);
         Button("Leaderboard", m.homePage.transform, () => m.GoToPage("Leaderboard"));
 
         // The column titles stand first and the own row second, so the row of rank r is child r + 1.

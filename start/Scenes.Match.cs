@@ -93,11 +93,17 @@ public static partial class Scenes
         Set(warning, "timerText", Text("Time", warning.transform));
         Set(warning, "progressImage", Picture("Progress", warning.transform));
 
-        var result = manager.gameResultPanel = Add<GameResultPanel>("GameResultPanel", root, false);
+        manager.gameResultPanel = MakeResultPanel(root);
+    }
+
+    static GameResultPanel MakeResultPanel(Transform parent)
+    {
+        var result = Add<GameResultPanel>("GameResultPanel", parent, false);
         foreach (var field in new[] { "titleText", "scoreText", "entryText", "team1ShotOnTargetText", "team1ShotMissedText",
             "team1PositioningText", "team2ShotOnTargetText", "team2ShotMissedText", "team2PositioningText" })
             Set(result, field, Label(field, result.transform));
         Button("BackToMenu", result.transform, result.UI_BackToMenu);
+        return result;
     }
 
     static TMCardsUi MakeCard(Transform parent, UnityEngine.Events.UnityAction onClick)

@@ -14,19 +14,8 @@ public class ToolsTests
 {
     static FieldInfo Field(object target, string name) =>
         target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-    static void Set(object target, string name, object value) => Field(target, name).SetValue(target, value);
     public static T Get<T>(object target, string name) => (T)Field(target, name).GetValue(target);
-
-    // Its inspector fields set before it wakes.
-    static T Tool<T>(params (string, object)[] fields) where T : Component
-    {
-        var go = new GameObject(typeof(T).Name);
-        go.SetActive(false);
-        var tool = go.AddComponent<T>();
-        foreach (var (name, value) in fields) Set(tool, name, value);
-        go.SetActive(true);
-        return tool;
-    }
+    static T Tool<T>() where T : MonoBehaviour => (T)Scenes.AddTool(typeof(T).Name);
 
     static void Press(Game game, KeyCode key) { Input.PressKey(key); game.Run(Game.Frame); }
 
@@ -41,7 +30,8 @@ public class ToolsTests
     public void CheckParentRefrralCodeSocketPrintsTheAnswer()
     {
         using var game = Game.SignedIn();
-        Tool<CheckParentRefrralCodeSocket>(("refCode", Game.Menu.gameData.myProfile.ownRefrralCode));
+        var tool = Tool<CheckParentRefrralCodeSocket>();
+        Field(tool, "refCode").SetValue(tool, Game.Menu.gameData.myProfile.ownRefrralCode);
         Press(game, KeyCode.Space);
         Assert.True(game.Until(() => game.Logged("this is your own code")));
     }
@@ -52,15 +42,13 @@ public class ToolsTests
         using var game = Game.SignedIn();
         var match = new GameObject().AddComponent<MatchManager>();
         match.gameData = Game.Menu.gameData;
-        var labels = typeof(GameResultPanel).GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-            .ToDictionary(f => f.Name, f => new GameObject().AddComponent<TextMeshProUGUI>());
-        var panel = Tool<GameResultPanel>(labels.Select(l => (l.Key, (object)l.Value)).ToArray());
-        panel.gameObject.SetActive(false);
-        var tool = Tool<CrashTest>(("gameResultPanel", panel));
+        var tool = Tool<CrashTest>();
+        var panel = Get<GameResultPanel>(tool, "gameResultPanel");
+        string Shown(string label) => Get<TextMeshProUGUI>(panel, label).text;
         Assert.True(game.Until(() => game.Logged("fireabse appId: 1:") && game.Logged("firebase token copied")));
         Press(game, KeyCode.Space);
         Assert.True(!match.gameObject.activeSelf && panel.gameObject.activeSelf);
-        Assert.Equal(("YOU WIN", "5 - 2", "500"), (labels["titleText"].text, labels["scoreText"].text, labels["entryText"].text));
+        Assert.Equal(("YOU WIN", "5 - 2", "500"), (Shown("titleText"), Shown("scoreText"), Shown("entryText")));
         Assert.Throws<Exception>(tool.SendCrach);
     }
 
@@ -100,17 +88,15 @@ public class ToolsTests
         using var game = Game.SignedIn(google: "coach@mail.example");
         Tool<Dummy>();
         Reload(game);
-        Button login = new GameObject().AddComponent<Button>(), sell = new GameObject().AddComponent<Button>();
-        var (loading, data) = (new GameObject(), Game.Menu.gameData);
-        var tester = Tool<SocketTeseter>(("loading", loading), ("gameData", data), ("loginButton", login),
-            ("loginManager", Game.Menu.loginManager), ("sellLastPlayerButton", sell));
+        var tester = Tool<SocketTeseter>();
+        var (login, sell, loading, data) = (Get<Button>(tester, "loginButton"), Get<Button>(tester, "sellLastPlayerButton"), Get<GameObject>(tester, "loading"), Game.Menu.gameData);
         Assert.True(game.Until(() => !sell.interactable && login.interactable));
-        tester.UI_login();
+        login.onClick.Invoke();
         Game.Menu.loginManager.UI_GoogleSignIn();
         Assert.True(game.Until(() => sell.interactable && !login.interactable));
 
         var code = data.myProfile.team.membersData.First(m => m.Value.teamMemberData.mainStaticParams[3] != "Normal").Key;
-        tester.UI_SellLastPlayer();
+        sell.onClick.Invoke();
         Assert.True(loading.activeSelf && !sell.interactable);
         Assert.True(game.Until(() => !data.myProfile.team.membersData.ContainsKey(code) && sell.interactable && !loading.activeSelf));
     }
@@ -156,10 +142,9 @@ public class ToolsTests
         Engine.LoadFirstScene();
         try
         {
-            Color normal = Color.white, highlight = new Color(1, 1, 0), disabled = default;
-            TextMeshProUGUI name = new GameObject().AddComponent<TextMeshProUGUI>(), number = new GameObject().AddComponent<TextMeshProUGUI>();
-            var row = Tool<TeamMemberViewHolder>(("nameText", name), ("numberText", number),
-                ("normalColor", normal), ("highlightColor", highlight), ("disabledColor", disabled));
+            var row = Tool<TeamMemberViewHolder>();
+            var (name, number) = (Get<TextMeshProUGUI>(row, "nameText"), Get<TextMeshProUGUI>(row, "numberText"));
+            var (normal, highlight, disabled) = (Get<Color>(row, "normalColor"), Get<Color>(row, "highlightColor"), Get<Color>(row, "disabledColor"));
             int clicked = -1;
             row.SetUp(2, "Ali", i => clicked = i);
             row.UI_OnClick();
@@ -175,8 +160,8 @@ public class ToolsTests
             row.UI_OnClick();
             Assert.Equal(("6", normal, 5), (number.text, name.color, clicked));
 
-            var target = new GameObject();
-            var reverse = Tool<ReverseSwitch>(("target", target));
+            var reverse = Tool<ReverseSwitch>();
+            var target = Get<GameObject>(reverse, "target");
             Assert.False(target.activeSelf);
             reverse.gameObject.SetActive(false);
             Assert.True(target.activeSelf);

@@ -152,6 +152,9 @@ namespace UnityEngine
             op.isDone = true;
         }
 
+        /// <summary>The root objects of the loaded scenes, DontDestroyOnLoad ones last (for the host's screen).</summary>
+        public static GameObject[] Roots() => loaded.Append(persistent).SelectMany(s => s.roots).ToArray();
+
         internal static IEnumerable<GameObject> LiveObjects(bool includeInactive)
         {
             var list = new List<GameObject>();

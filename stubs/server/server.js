@@ -1,5 +1,5 @@
 // Stand-in for the game's server (socket.io + HTTP on one port) for local runs and tests; not the real server.
-// Contract: shared/PROTOCOL.md. State lives in memory; data.json holds the game's own small data.
+// State lives in memory; data.json holds the game's own small data.
 'use strict';
 const http = require('http');
 const crypto = require('crypto');
