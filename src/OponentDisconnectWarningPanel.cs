@@ -12,6 +12,7 @@ public class OponentDisconnectWarningPanel : MonoBehaviour
     public void Init(int time)
     {
         waitTime = time / 1000f;
+        spendedTime = 0;
     }
 
     void Update()

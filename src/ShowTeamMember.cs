@@ -57,9 +57,14 @@ public class ShowTeamMember : MonoBehaviour
 
     private void Start()
     {
-        // Registered once per card on Start; every buyThisTmResponse on the socket reaches this
-        // handler.
+        // Registered once per card on Start and removed in OnDestroy: the connection outlives the
+        // scene.
         MainMenuManager.Instance.SocketReference.On("buyThisTmResponse", OnBuyItemResponse); 
+    }
+
+    void OnDestroy()
+    {
+        MainMenuManager.Instance.SocketReference.Off("buyThisTmResponse", OnBuyItemResponse);
     }
     
     /// <summary>

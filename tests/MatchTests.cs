@@ -176,7 +176,9 @@ public class MatchTests
             Until(InMatch);
 
             Restart();
-            bot.Wait("gameResult");
+            // A forfeit ends 3 - 0 for the side that stayed, team 2 here.
+            var result = bot.Wait("gameResult");
+            Assert.Equal((0, 3), ((int)result["team1Goals"], (int)result["team2Goals"]));
             Tap(Menu.popup.yesButton);
             Until(() => Menu.popup.titleText.text == "room is not exists any more");
             Assert.False(Menu.loadingPage.activeSelf);
@@ -247,7 +249,7 @@ public class MatchTests
     [Fact]
     public void GameStateInMenuLoadsMatchWhereOpponentWarningDrainsAndHides()
     {
-        using var _ = Start("VS_TIME_MS", "300", "ROUND_GAP_MS", "1000", "RECONNECT_MS", "2500");
+        using var _ = Start("VS_TIME_MS", "300", "ROUND_GAP_MS", "1000", "RECONNECT_MS", "2500", "ROUNDS", "3");
         var bot = new Bot(game.Url);
         Pair(bot, true).editTime = 1000;
         Until(InMatch);
@@ -261,9 +263,14 @@ public class MatchTests
             Assert.Equal(label, text.text);
             Assert.InRange(bar.fillAmount, fill - 0.03f, fill + 0.02f);
         }
-        using var back = new Bot(game.Url, (string)bot.Profile["_id"]);
+        var back = new Bot(game.Url, (string)bot.Profile["_id"]);
         back.Emit("continueGame", new { });
         back.Wait("gameState");
         Until(() => !panel.gameObject.activeSelf);
+        // Leaving again: a fresh countdown.
+        back.Dispose();
+        Until(() => panel.gameObject.activeSelf);
+        game.Run(1.2f);
+        Assert.Equal("1.5", text.text);
     }
 }

@@ -141,6 +141,12 @@ public class TeamTests
     {
         using var game = Game.SignedIn();
         OpenFormation(game);
+        // Back from the club, the card of the first visit must not answer the purchase.
+        Game.Menu.homePage.GoToMyClub();
+        Assert.True(game.Until(() => MyClubManager.Instance != null));
+        MyClubManager.Instance.GoToHomePage();
+        Assert.True(game.Until(() => Game.Menu != null && Shown("Home")));
+        OpenFormation(game);
         var list = Game.Find<ShowTeamMembersList>();
         list.rows[7].button.onClick.Invoke();
         Click(list.showTeamMember, "Buy");

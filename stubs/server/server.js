@@ -264,10 +264,12 @@ function score(g, total1, total2) {
   }
 }
 
-// winner: side index or -1 for a draw; tell: the sides that get gameResult.
+// winner: side index or -1 for a draw; tell: the sides that get gameResult, only the winner's on a
+// forfeit, which ends 3 - 0 for the winner.
 function finish(m, winner, tell) {
   if (m.over) return;
   m.over = true;
+  if (tell.length === 1) [m.state.team1Goals, m.state.team2Goals] = winner ? [0, 3] : [3, 0];
   clearTimeout(m.timer);
   m.forfeit.forEach(t => clearTimeout(t));
   if (m.stop) m.stop();
