@@ -2,7 +2,7 @@
 // time. Each typed line presses a key for one frame ("Escape", "Space", "K"), calls a public
 // method on the active component of a type ("HomePage.OnNewsClick", "MainMenuManager.GoToPage Home"),
 // or is the player's eyes and hands: screen [NAME], click NAME [N], type NAME TEXT, swipe DX DY,
-// pinch D, add NAME (see README).
+// pinch D, add NAME [VALUE] (see README).
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -78,7 +78,10 @@ static class Program
                     float apart = float.Parse(rest) / 2;
                     Input.touches = new[] { Finger(200, 300, -apart, 0), Finger(400, 300, apart, 0) };
                     return;
-                case "add": Console.WriteLine(Scenes.AddTool(rest) == null ? "no tool " + rest : "added " + rest); return;
+                case "add":
+                    var tool = rest.Split(' ', 2);
+                    Console.WriteLine(Scenes.AddTool(tool[0], tool.Length > 1 ? tool[1] : "") == null ? "no tool " + tool[0] : "added " + rest);
+                    return;
             }
             Call(line, parts);
         }

@@ -1,13 +1,14 @@
 // The developer tools and widgets that no scene holds, added to the active scene by the start's
-// "add NAME" line (and by the tests), with the inspector fields they need as their scene held them.
+// "add NAME [VALUE]" line (and by the tests), with the inspector fields they need as their scene held them.
 using System.Linq;
 using FentavelAR.Profile;
 using UnityEngine;
 
 public static partial class Scenes
 {
-    /// <summary>Puts the game's script NAME on a new object in the active scene; null for no such script.</summary>
-    public static MonoBehaviour AddTool(string name)
+    /// <summary>Puts the game's script NAME on a new object in the active scene; null for no such script.
+    /// VALUE is the inspector value that a tool takes: CheckParentRefrralCodeSocket's refCode.</summary>
+    public static MonoBehaviour AddTool(string name, string value = "")
     {
         var type = typeof(Dummy).Assembly.GetTypes().FirstOrDefault(t => t.Name == name && typeof(MonoBehaviour).IsAssignableFrom(t));
         if (type == null) return null;
@@ -16,6 +17,9 @@ public static partial class Scenes
         var tool = (MonoBehaviour)go.AddComponent(type);
         switch (tool)
         {
+            case CheckParentRefrralCodeSocket _:
+                Set(tool, "refCode", value);
+                break;
             case CrashTest _:
                 Set(tool, "gameResultPanel", InScenes<GameResultPanel>() ?? MakeResultPanel(t));
                 break;

@@ -30,8 +30,7 @@ public class ToolsTests
     public void CheckParentRefrralCodeSocketPrintsTheAnswer()
     {
         using var game = Game.SignedIn();
-        var tool = Tool<CheckParentRefrralCodeSocket>();
-        Field(tool, "refCode").SetValue(tool, Game.Menu.gameData.myProfile.ownRefrralCode);
+        Scenes.AddTool(nameof(CheckParentRefrralCodeSocket), Game.Menu.gameData.myProfile.ownRefrralCode);
         Press(game, KeyCode.Space);
         Assert.True(game.Until(() => game.Logged("this is your own code")));
     }
