@@ -49,11 +49,12 @@ public class LeaderBoardPage : MonoBehaviour
 		{
 			LeaderBoardSubItem item = leaderBoardModel.top[i];
 
-			// Rows are created only when needed and reused on later replies.
+			// Rows are created only when needed and reused on later replies, shown again if hidden.
 			if (loadedItems.Count <= i)
 			{
 				loadedItems.Add(Instantiate(prefab, contentsTransform));
 			}
+			loadedItems[i].gameObject.SetActive(true);
 			loadedItems[i].Init(item, leaderBoardModel.allCityMembers, leaderBoardModel.allDivisionMembers, leaderBoardModel.allCountryMembers);
 		}
 
@@ -69,7 +70,7 @@ public class LeaderBoardPage : MonoBehaviour
 		{
 			// Otherwise the duplicate entry at the player's rank is hidden and the own row moved
 			// to that position.
-			contentsTransform.GetChild(myRank + 1).gameObject.SetActive(false);
+			loadedItems[myRank - 1].gameObject.SetActive(false);
 			myRow.transform.SetSiblingIndex(myRank);
 		}
 	}

@@ -9,10 +9,9 @@ public static partial class Scenes
         var m = menu;
         Button("Leaderboard", m.homePage.transform, () => m.GoToPage("Leaderboard"));
 
-        // The column titles stand first and the own row second, so the row of rank r is child r + 1.
+        // The own row stands first; the rows of the board follow it.
         var board = Page("Leaderboard").AddComponent<LeaderBoardPage>();
         var content = Node("Content", board.transform).transform;
-        Node("Titles", content);
         Set(board, "contentsTransform", content);
         Set(board, "myRow", BoardRow("MyRow", content));
         Set(board, "prefab", Engine.MakeAsset(() => BoardRow("LeaderBoardRaw", null)));

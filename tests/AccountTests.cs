@@ -176,15 +176,16 @@ public class AccountTests
         }
         using (var game = StartedAfter(2))
         {
+            // Last of the rows: its duplicate, the last row, is hidden and the own row follows it.
             var rows = Board(game, "3");
-            Assert.Equal("MyRow", rows[2].name);
-            Assert.Equal(new[] { true, true, true, false }, rows.Select(r => r.gameObject.activeSelf));
+            Assert.Equal("MyRow", rows[3].name);
+            Assert.Equal(new[] { true, true, false, true }, rows.Select(r => r.gameObject.activeSelf));
             Guest(game.Url);
             Game.Menu.GoToPage("Home");
             var again = Board(game, "4");
             Assert.Equal(rows, again.Take(4));
-            Assert.Equal(new[] { true, true, true, false, true }, again.Select(r => r.gameObject.activeSelf));
-            Assert.Equal("-,3,150,,3,4,3,4,3,4", Texts(again[2]));
+            Assert.Equal(new[] { true, true, false, true, true }, again.Select(r => r.gameObject.activeSelf));
+            Assert.Equal("-,3,150,,3,4,3,4,3,4", Texts(again[3]));
         }
     }
 
