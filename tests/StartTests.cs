@@ -64,13 +64,13 @@ public class StartTests
     [Fact]
     public void UpdateCheckIsQuietWhenUpToDateAndOffersTheDownloadWhenNewer()
     {
-        using (var game = Game.SignedIn(serverSettings: Update("1.0", "0.9")))
+        using (var game = Game.SignedIn(serverSettings: Update("1.0", "0.9.9")))
         {
             game.Run(1);
             Assert.False(Game.Menu.popup.gameObject.activeSelf);
             Assert.Null(Game.Find<PeldaNix.UpdateHandler>());
         }
-        using (var game = Game.SignedIn(serverSettings: Update("1.1", "1.0")))
+        using (var game = Game.SignedIn(serverSettings: Update("1.1-beta", "1.0")))
         {
             var popup = Game.Menu.popup;
             Assert.True(game.Until(() => popup.gameObject.activeSelf));

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using peldaNix;
 using PeldaNix.ServerCommunication;
 using Newtonsoft.Json;
@@ -95,12 +96,22 @@ namespace PeldaNix
                 return false;
             }
 
-            int currentVersionInt = GetInt(currentVersion);
-            int serverVersionInt = GetInt(serverVersion);
-
-            if (currentVersionInt < serverVersionInt)
+            // Compared part by part as numbers; a missing part counts as 0.
+            string[] currentParts = currentVersion.Split('.');
+            string[] serverParts = serverVersion.Split('.');
+            for (int i = 0; i < Math.Max(currentParts.Length, serverParts.Length); i++)
             {
-                return true;
+                int currentVersionInt = i < currentParts.Length ? GetInt(currentParts[i]) : 0;
+                int serverVersionInt = i < serverParts.Length ? GetInt(serverParts[i]) : 0;
+
+                if (currentVersionInt < serverVersionInt)
+                {
+                    return true;
+                }
+                if (currentVersionInt > serverVersionInt)
+                {
+                    return false;
+                }
             }
 
             return false;
@@ -125,10 +136,12 @@ namespace PeldaNix
             }, null);
         }
 
+        // The leading digits of a version part, so a suffix such as "-beta" is left out; none: 0.
         private int GetInt(string str)
         {
-            str = str.Replace('.', '0');
-            return int.Parse(str);
+            int value;
+            int.TryParse(new string(str.TakeWhile(char.IsDigit).ToArray()), out value);
+            return value;
         }
 
         private void Close()
