@@ -84,6 +84,7 @@ public class SocketTeseter : MonoBehaviour
         }
         // The card is removed locally only once the server confirms it with a non-blank cardId.
         gameData.myProfile.team.membersData.Remove(tmId);
+        gameData.myProfile.team.members.Remove(tmId);
     }
 
     private void OnConnected(SocketIOEvent eve)
@@ -95,7 +96,8 @@ public class SocketTeseter : MonoBehaviour
     {
         yield return new WaitForSeconds(0.8f);
         // The response handler is registered before signInPlayer is emitted, so the reply cannot
-        // arrive unhandled.
+        // arrive unhandled; Off first, so a later "register" doesn't add it again.
+        SocketReference.Off("signInResponse", OnSiginInResponse);
         SocketReference.On("signInResponse", OnSiginInResponse);
         yield return new WaitForEndOfFrame();
         print("connected: " + SocketReference.IsConnected);

@@ -97,7 +97,7 @@ public class ToolsTests
         var code = data.myProfile.team.membersData.First(m => m.Value.teamMemberData.mainStaticParams[3] != "Normal").Key;
         sell.onClick.Invoke();
         Assert.True(loading.activeSelf && !sell.interactable);
-        Assert.True(game.Until(() => !data.myProfile.team.membersData.ContainsKey(code) && sell.interactable && !loading.activeSelf));
+        Assert.True(game.Until(() => !data.myProfile.team.membersData.ContainsKey(code) && !data.myProfile.team.members.Contains(code) && sell.interactable && !loading.activeSelf));
     }
 
     [Fact]
