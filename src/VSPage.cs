@@ -61,6 +61,7 @@ public class VSPage : MonoBehaviour
     public void Setup(ProfileM oProfile)
     {
         oProfileM = oProfile;
+        enabled = true;
         oTeamList.Setup(oProfile.team.membersData.Values.ToArray());
 
         myTeamNameText.text = gameData.myProfile.teamName;
@@ -274,6 +275,8 @@ public class VSPage : MonoBehaviour
             timeText.text = "0";
             MainMenuManager.Instance.connectLoading.SetActive(true);
 
+            // Started once: the coroutine goes on while this is disabled, and Setup enables it again.
+            enabled = false;
             StartCoroutine(LoadMatch());
         }
     }
