@@ -23,6 +23,13 @@ public class DailyCoinPage : MonoBehaviour
         socket.On("rewardCoinResponse",OnVerifyPushTokenResponse);
     }
 
+    // The connection outlives this scene, so its handler goes with it.
+    void OnDestroy()
+    {
+        if (socket != null)
+            socket.Off("rewardCoinResponse",OnVerifyPushTokenResponse);
+    }
+
     void OnEnable()
     {
         animator.SetTrigger("open");

@@ -68,6 +68,12 @@ public class FormationPage : SerializedMonoBehaviour
     {
         StopAllCoroutines();
     }
+    // The connection outlives this scene, so its handler goes with it.
+    void OnDestroy()
+    {
+        if (socket != null)
+            socket.Off("changeTeamFormationResponse", OnChangeTeamFormationResponse);
+    }
     void SetUp()
     {
         if(gameData == null)

@@ -20,6 +20,11 @@ public class LeaderBoardPage : MonoBehaviour
 		socket = Singleton<MainMenuManager>.Instance.SocketReference;
 		socket.On("getScoreBoardResponse", OnScoreBoardRespond);
 	}
+	// The connection outlives this scene, so its handler goes with it.
+	void OnDestroy()
+	{
+		socket.Off("getScoreBoardResponse", OnScoreBoardRespond);
+	}
 	private void OnEnable()
 	{
 		// Every time the page opens, the points board is requested.

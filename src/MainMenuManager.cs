@@ -83,8 +83,8 @@ public class MainMenuManager : UiManager<MainMenuManager>
             header.SetData();
         }
 
-        // Off before On stops the handlers from stacking when Start runs again on a later visit to
-        // this scene.
+        // Off before On keeps one handler each; OnDestroy removes them when this scene goes, as the
+        // connection outlives it.
         SocketReference.Off("register", OnConnected);
         SocketReference.On("register", OnConnected);
 
@@ -94,6 +94,7 @@ public class MainMenuManager : UiManager<MainMenuManager>
         SocketReference.Off("gameState", GetGameState);
         SocketReference.On("gameState", GetGameState);
 
+        SocketReference.Off("noMatchTeamFound", NoMatchFound);
         SocketReference.On("noMatchTeamFound", NoMatchFound);
 
         SocketReference.Off("userIsInGame", ShowUserInMatchPopup);
@@ -104,6 +105,23 @@ public class MainMenuManager : UiManager<MainMenuManager>
 
 
         gameData.socketReference = SocketReference;
+    }
+
+    void OnDestroy()
+    {
+        // None when the connection was destroyed first; its handlers went with it.
+        SocketIOComponent socket = SocketReference;
+        if (socket == null)
+            return;
+        socket.Off("register", OnConnected);
+        socket.Off("matchTeamData", SearchResponse);
+        socket.Off("gameState", GetGameState);
+        socket.Off("noMatchTeamFound", NoMatchFound);
+        socket.Off("userIsInGame", ShowUserInMatchPopup);
+        socket.Off("continueGameResponse", OnContinueGameResponse);
+        socket.Off("killGameResponse", OnKillGameResponse);
+        socket.Off("signInResponse", signInPage.signInSuccess);
+        socket.Off("teamData", OnGetTMsData);
     }
 
     void OnContinueGameResponse(SocketIOEvent data)
@@ -124,7 +142,9 @@ public class MainMenuManager : UiManager<MainMenuManager>
 
     void ShowUserInMatchPopup(SocketIOEvent obj)
     {
-        // This listener is removed again in OnKillGameResponse after the first response.
+        // This listener is removed again in OnKillGameResponse after the first response; Off first,
+        // as the continue path leaves it.
+        SocketReference.Off("killGameResponse", OnKillGameResponse);
         SocketReference.On("killGameResponse", OnKillGameResponse);
         popup.Setup("you are still in match, continue or loose?", () =>
         {
@@ -250,8 +270,11 @@ public class MainMenuManager : UiManager<MainMenuManager>
     {
         // Waits 0.8 s after "register" before hooking the sign-in response and logging in.
         yield return new WaitForSeconds(.8f);
+        // Off first: "register" comes again after a reconnect.
+        SocketReference.Off("signInResponse", signInPage.signInSuccess);
         SocketReference.On("signInResponse", signInPage.signInSuccess);
         yield return new WaitForEndOfFrame();
+        SocketReference.Off("teamData", OnGetTMsData);
         SocketReference.On("teamData", OnGetTMsData);
         string iD = PlayerPrefs.GetString("playerID");
         mainCanvas.worldCamera = Camera.main;

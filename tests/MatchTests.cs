@@ -64,6 +64,12 @@ public class MatchTests
     {
         using var _ = Start("MATCH_WAIT_MS", "1000");
         using var bot = new Bot(game.Url);
+        // Back from the club, the manager of the first visit must not answer as well.
+        Game.Find<HomePage>().GoToMyClub();
+        Until(() => MyClubManager.Instance != null);
+        MyClubManager.Instance.GoToHomePage();
+        Until(() => Menu != null && Shown("Home"));
+        int Opened() => game.Log.Count(l => l.Contains("open page: GameModePage"));
         var modes = OpenModes();
         Assert.Equal(new[] { "classic", "free", "pro" }.Select(t => Game.Find<GameModePage>().gameModeImages[t]), modes.Select(i => i.image.sprite));
         Assert.Equal(("100", false, "500"), (modes[0].coinText.text, modes[1].coinText.gameObject.activeSelf, modes[2].coinText.text));
@@ -78,10 +84,11 @@ public class MatchTests
         profile.coin = 5000;
         Tap(popup.okButton);
 
+        int opened = Opened();
         Tap(modes[1].button);
         Assert.Equal((true, false, false), (Shown("SearchMatchPage"), popup.gameObject.activeSelf, Menu.header.gameObject.activeSelf));
         Until(() => Shown("GameModePage"));
-        Assert.Equal("no user found, please try again", popup.titleText.text);
+        Assert.Equal(("no user found, please try again", opened + 1), (popup.titleText.text, Opened()));
 
         bot.Emit("startMatch", new { modeIndex = 0 });
         Tap(modes[0].button);
