@@ -133,9 +133,9 @@ public class GameData : SerializedMonoBehaviour
 					print("duplicate team data found" + profile.team.members[i]);
 				}
 
-				// The lookup result is passed on even when no match was found, so Find returning
-				// null reaches CatchPlayerImages.
-				CatchPlayerImages(tm);
+				// A member with no match in the list has no images to fetch.
+				if (tm != null)
+					CatchPlayerImages(tm);
 			}
 		}
 		myProfile = profile;

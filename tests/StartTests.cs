@@ -34,6 +34,10 @@ public class StartTests
         Assert.True(game.Until(() => images["Slider"].fillAmount > 0.25f && images["Slider"].fillAmount < 0.26f));
         Assert.Equal(profile._id, PlayerPrefs.GetString("playerID"));
         Assert.False(Game.Menu.signInPage.gameObject.activeSelf);
+        // A member missing from the list doesn't stop the profile from being set.
+        var fresh = JsonUtility.FromJson<ProfileM>(JsonUtility.ToJson(profile));
+        data.SetProfileData(fresh, new List<TeamMemberM>());
+        Assert.Same(fresh, data.myProfile);
 
         game.Restart();
         Assert.True(game.Until(() => Game.Menu != null && Game.Menu.gameData.myProfile != null));
