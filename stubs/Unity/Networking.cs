@@ -31,7 +31,7 @@ namespace UnityEngine.Networking
 
         public static UnityWebRequest Get(string url) => new UnityWebRequest(url, "GET");
         public static UnityWebRequest Head(string url) => new UnityWebRequest(url, "HEAD");
-        public static UnityWebRequest Delete(string url) => new UnityWebRequest(url, "DELETE");
+        public static UnityWebRequest Delete(string url) => new UnityWebRequest(url, "DELETE") { downloadHandler = null }; // as in Unity
         public static UnityWebRequest Post(string url, WWWForm form) =>
             new UnityWebRequest(url, "POST") { body = new byte[0], contentType = "application/x-www-form-urlencoded" };
         public static UnityWebRequest Put(string url, string bodyData) =>
@@ -61,7 +61,7 @@ namespace UnityEngine.Networking
                     using var response = await client.SendAsync(request, cts.Token);
                     responseCode = (long)response.StatusCode;
                     responseHeaders = response.Headers.Concat(response.Content.Headers).ToDictionary(h => h.Key, h => string.Join(", ", h.Value));
-                    downloadHandler.data = await response.Content.ReadAsByteArrayAsync();
+                    if (downloadHandler != null) downloadHandler.data = await response.Content.ReadAsByteArrayAsync();
                     if (responseCode >= 400)
                     {
                         isHttpError = true;
@@ -88,6 +88,8 @@ namespace UnityEngine.Networking
         public byte[] data = new byte[0];
         public string text => Encoding.UTF8.GetString(data ?? new byte[0]);
     }
+
+    public class DownloadHandlerBuffer : DownloadHandler { }
 
     public class DownloadHandlerTexture : DownloadHandler
     {

@@ -63,6 +63,8 @@ namespace PeldaNix.ServerCommunication
         {
             using (var www = UnityWebRequest.Delete(url))
             {
+                // Delete comes without a download handler, and HandleRespond reads its text.
+                www.downloadHandler = new DownloadHandlerBuffer();
                 yield return StartCoroutine(SendWebRequest(www));
                 HandleRespond(www, onFinishedAction);
             }
