@@ -54,6 +54,8 @@ public class ShowTeamMember : MonoBehaviour
     public GameObject gkStaticsContainer2;
     public GameObject normalMemeberStaticsContainer2;
     public TeamMemberM model;
+    // Set while this card's purchase waits for its answer; other cards hear the same event.
+    bool buying;
 
     private void Start()
     {
@@ -173,6 +175,7 @@ public class ShowTeamMember : MonoBehaviour
         {
             // The loading page stays up until OnBuyItemResponse hides it.
             MainMenuManager.Instance.loadingPage.SetActive(true);
+            buying = true;
             
             var data = JsonUtility.ToJson(model);
             MainMenuManager.Instance.SocketReference.Emit("buyThisTm",new JSONObject(data));
@@ -186,6 +189,9 @@ public class ShowTeamMember : MonoBehaviour
     /// </summary>
     private void OnBuyItemResponse(SocketIOEvent data)
     {
+        if (!buying)
+            return;
+        buying = false;
         MainMenuManager.Instance.loadingPage.SetActive(false);
         var response = JsonUtility.FromJson<BuyTeamMemberResponseModel>(data.data.ToString());
         if(!response.valid)

@@ -129,6 +129,18 @@ public class MatchTests
         Assert.Equal((data.myProfile.teamName, "Bot FC"), (vs.myTeamNameText.text, vs.oTeamNameText.text));
         Assert.Equal((13, "Mehdi Rezaei"), (vs.oTeamList.rows.Count, vs.oTeamList.rows[0].NameText.text));
 
+        // A purchase from the team list; the opponent's card beside its list stays out of it.
+        vs.GoToFormation();
+        game.Run(0.1f);
+        var list = vs.formation.transform.GetComponentsInChildren<ShowTeamMembersList>()[0];
+        Tap(list.rows[7].button);
+        Tap(list.showTeamMember.GetComponentsInChildren<UI.Button>().First(b => b.name == "Buy"));
+        Tap(Menu.popup.yesButton);
+        Until(() => Shown("promotion"));
+        var bought = data.myProfile.team;
+        Assert.Same(list.rows[7].model, bought.membersData[bought.members.Last()]);
+        Menu.UI_Back();
+
         vs.myShirtScroll.ChangePage(0);
         Assert.Equal("You cant use kits that are similar to your opponnent!", Dropped());
 
