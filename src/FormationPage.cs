@@ -123,9 +123,8 @@ public class FormationPage : SerializedMonoBehaviour
     }
     public void SetFormation(string formation)
     {
-        // The apply button is enabled only when the choice differs from the formation shown
-        // before.
-        setFormationButton.interactable = (this.formation != formation);
+        // The apply button is enabled only when the choice differs from the saved formation.
+        setFormationButton.interactable = (gameData.myProfile.team.formation != formation);
         currentFormationText.text = formation;
         FormationListRow currentRow = null;
         for (int i = 0; i < formationListRows.Count; i++)

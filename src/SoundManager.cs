@@ -96,6 +96,11 @@ public class SoundManager : MonoBehaviour
 
     void PlaySound()
     {
+        if(normalSounds.Count <= 0)
+        {
+            return;
+        }
+
         index++;
 
         if(index >= normalSounds.Count)

@@ -48,7 +48,8 @@ public class TestAfterLoadJobs : MonoBehaviour
 
     void Update()
     {
-        if(Input.GetKeyUp(KeyCode.Space))
+        // The socket is known only once Start has seen the login.
+        if(Input.GetKeyUp(KeyCode.Space) && socket != null)
         {
             socket.Close();
             Destroy(socket.GetComponentInParent<NetworkController>().gameObject);

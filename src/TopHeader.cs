@@ -288,6 +288,8 @@ public class TopHeader : MonoBehaviour
     
     private void OnDestroy()
     {
-        Instance = null;
+        // Only the registered header clears Instance.
+        if (Instance == this)
+            Instance = null;
     }
 }

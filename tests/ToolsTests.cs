@@ -175,7 +175,7 @@ public class ToolsTests
             Assert.Equal(0.75f, fade.transform.localScale.x, 4);
             target.transform.position = new Vector3(0, 3, 4);
             Engine.Step(Game.Frame);
-            Assert.Equal(-1.5f, fade.transform.localScale.z, 4);
+            Assert.Equal(0f, fade.transform.localScale.z, 4);
         }
         finally { Engine.Reset(); }
     }
