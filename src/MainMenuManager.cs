@@ -83,8 +83,7 @@ public class MainMenuManager : UiManager<MainMenuManager>
             header.SetData();
         }
 
-        // Off before On keeps one handler each; OnDestroy removes them when this scene goes, as the
-        // connection outlives it.
+        // OnDestroy removes these handlers when this scene goes, as the connection outlives it.
         SocketReference.Off("register", OnConnected);
         SocketReference.On("register", OnConnected);
 
@@ -94,7 +93,6 @@ public class MainMenuManager : UiManager<MainMenuManager>
         SocketReference.Off("gameState", GetGameState);
         SocketReference.On("gameState", GetGameState);
 
-        SocketReference.Off("noMatchTeamFound", NoMatchFound);
         SocketReference.On("noMatchTeamFound", NoMatchFound);
 
         SocketReference.Off("userIsInGame", ShowUserInMatchPopup);
