@@ -24,7 +24,7 @@ public static class AfterFirstSceneLoadReserveActions
 
     public static void RequestRefCode(string code)
     {
-        Singleton<MainMenuManager>.Instance.gameData.SetParentReferralCode(code, (valid, reason) =>
-            Singleton<MainMenuManager>.Instance.popup.Setup(valid ? "referral code accepted" : reason));
+        MainMenuManager.Instance.gameData.SetParentReferralCode(code, (valid, reason) =>
+            MainMenuManager.Instance.popup.Setup(valid ? "referral code accepted" : reason));
     }
 }

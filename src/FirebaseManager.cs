@@ -109,7 +109,7 @@ public class FirebaseManager : MonoBehaviour
     {
         Dictionary<string, string> data = new Dictionary<string, string>();
         data.Add("fireBaseId", messageToken);
-        Singleton<MainMenuManager>.Instance.SocketReference.Emit("setFirebaseId", new JSONObject(data));
+        MainMenuManager.Instance.SocketReference.Emit("setFirebaseId", new JSONObject(data));
         print("messageToken:" + messageToken);
     }
 
@@ -129,7 +129,7 @@ public class FirebaseManager : MonoBehaviour
             // throws KeyNotFoundException if either is absent.
             string amount = message["amount"];
             string token = message["token"];
-            Singleton<MainMenuManager>.Instance.dailyCoinPage.Init(amount, token);
+            MainMenuManager.Instance.dailyCoinPage.Init(amount, token);
         }
         else
         {

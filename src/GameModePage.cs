@@ -20,7 +20,7 @@ public class GameModePage : SerializedMonoBehaviour
     }
     public void Setup()
     {
-        var gameModes = Singleton<MainMenuManager>.Instance.gameData.gameModes;
+        var gameModes = MainMenuManager.Instance.gameData.gameModes;
         for (int i = 0; i < gameModes.Length; i++)
         {
             var thisG = Instantiate(gameModeItem, itemsRoot);
@@ -33,25 +33,25 @@ public class GameModePage : SerializedMonoBehaviour
     {
         // Zero coins blocks every mode, free ones included. Otherwise the mode's cost is compared
         // unsigned against the balance.
-        if (Singleton<MainMenuManager>.Instance.gameData.myProfile.coin==0 ||  (ulong)Singleton<MainMenuManager>.Instance.gameData.gameModes[index].coin > Singleton<MainMenuManager>.Instance.gameData.myProfile.coin)
+        if (MainMenuManager.Instance.gameData.myProfile.coin==0 ||  (ulong)MainMenuManager.Instance.gameData.gameModes[index].coin > MainMenuManager.Instance.gameData.myProfile.coin)
         {
-            Singleton<MainMenuManager>.Instance.popup.Setup("YOU DONT HAVE ENOUGHE COIN!", null, null);
+            MainMenuManager.Instance.popup.Setup("YOU DONT HAVE ENOUGHE COIN!", null, null);
             return;
         }
         // Only mode 0 asks for confirmation. Declining sends nothing and stays on this page.
         if (index == 0)
         {
-            Singleton<MainMenuManager>.Instance.popup.Setup("ARE YOU SHURE?",
+            MainMenuManager.Instance.popup.Setup("ARE YOU SHURE?",
             () =>
             {
-                Singleton<MainMenuManager>.Instance.SocketReference.Emit("startMatch", new JSONObject(JsonUtility.ToJson(new StartMatchM(){modeIndex=index})));
-                Singleton<MainMenuManager>.Instance.GoToSearchPage();
+                MainMenuManager.Instance.SocketReference.Emit("startMatch", new JSONObject(JsonUtility.ToJson(new StartMatchM(){modeIndex=index})));
+                MainMenuManager.Instance.GoToSearchPage();
             },null);
             return;
         }
         // Emits startMatch with the mode index before moving to the search page.
-        Singleton<MainMenuManager>.Instance.SocketReference.Emit("startMatch", new JSONObject(JsonUtility.ToJson(new StartMatchM(){modeIndex=index})));
-        Singleton<MainMenuManager>.Instance.GoToSearchPage();
+        MainMenuManager.Instance.SocketReference.Emit("startMatch", new JSONObject(JsonUtility.ToJson(new StartMatchM(){modeIndex=index})));
+        MainMenuManager.Instance.GoToSearchPage();
     }
 }
 

@@ -44,17 +44,17 @@ public class GoogleSignInManager : MonoBehaviour
 		// Outside the MainMenu scene the references come from MyClubManager instead.
 		if (SceneManager.GetActiveScene().name == "MainMenu")
 		{
-			this.popup = Singleton<MainMenuManager>.Instance.popup;
-			this.socket = Singleton<MainMenuManager>.Instance.SocketReference;
-			this.goToPage = Singleton<MainMenuManager>.Instance.GoToPage;
-			this.gameData = Singleton<MainMenuManager>.Instance.gameData;
+			this.popup = MainMenuManager.Instance.popup;
+			this.socket = MainMenuManager.Instance.SocketReference;
+			this.goToPage = MainMenuManager.Instance.GoToPage;
+			this.gameData = MainMenuManager.Instance.gameData;
 		}
 		else
 		{
-			this.popup = Singleton<MyClubManager>.Instance.popup;
-			this.socket = Singleton<MyClubManager>.Instance.SocketReference;
-			this.goToPage = Singleton<MyClubManager>.Instance.GoToPage;
-			this.gameData = Singleton<MyClubManager>.Instance.profile.gameData;
+			this.popup = MyClubManager.Instance.popup;
+			this.socket = MyClubManager.Instance.SocketReference;
+			this.goToPage = MyClubManager.Instance.GoToPage;
+			this.gameData = MyClubManager.Instance.profile.gameData;
 		}
 
 		this.configuration = new Google.GoogleSignInConfiguration

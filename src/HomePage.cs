@@ -6,12 +6,12 @@ public class HomePage : MonoBehaviour
 {
 	public void OnNewsClick()
 	{
-		Singleton<DropDownMessage>.Instance.AddMassage("There is no new news!", "", null);
+		DropDownMessage.Instance.AddMassage("There is no new news!", "", null);
 	}
 
 	public void GoToShop()
 	{
-		Singleton<MainMenuManager>.Instance.GoToPage("Shop");
+		MainMenuManager.Instance.GoToPage("Shop");
 	}
 
 	/// <summary>
@@ -19,13 +19,13 @@ public class HomePage : MonoBehaviour
 	/// </summary>
 	public void GoToMyClub()
 	{
-		Singleton<MainMenuManager>.Instance.GoToPage("Loading");
+		MainMenuManager.Instance.GoToPage("Loading");
 		SceneManager.LoadScene("MyClub");
 	}
 
 	public void Exit()
 	{
-		Singleton<MainMenuManager>.Instance.popup.Setup(
+		MainMenuManager.Instance.popup.Setup(
 			"Do you want to exit game?",
 			() => Application.Quit()
 		);

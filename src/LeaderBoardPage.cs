@@ -17,7 +17,7 @@ public class LeaderBoardPage : MonoBehaviour
 
 	private void Awake()
 	{
-		socket = Singleton<MainMenuManager>.Instance.SocketReference;
+		socket = MainMenuManager.Instance.SocketReference;
 		socket.On("getScoreBoardResponse", OnScoreBoardRespond);
 	}
 	// The connection outlives this scene, so its handler goes with it.

@@ -115,7 +115,7 @@ public class MobilemaxCamera : MonoBehaviour
 
 		// This is checked before the clamp below. Pinching past maxDistance after the title has
 		// opened acts like a tap on the stadium.
-		if(desiredDistance > maxDistance && Singleton<MyClubManager>.Instance.needToGoBack)
+		if(desiredDistance > maxDistance && MyClubManager.Instance.needToGoBack)
 		{
 			isSecondScene = true;
 		}
@@ -136,8 +136,8 @@ public class MobilemaxCamera : MonoBehaviour
         {
             // Simulates a press, then a release 0.1 s later, which is inside the 0.5 s click
             // window, so the stadium counts it as a short click.
-            Singleton<MyClubManager>.Instance.stadiumTarget.OnMouseDown();
-            desiredDistance = Singleton<MyClubManager>.Instance.stadiumTarget.maxDistance;
+            MyClubManager.Instance.stadiumTarget.OnMouseDown();
+            desiredDistance = MyClubManager.Instance.stadiumTarget.maxDistance;
 			StartCoroutine(GoHome());
         }
 
@@ -146,7 +146,7 @@ public class MobilemaxCamera : MonoBehaviour
     IEnumerator GoHome()
     {
         yield return new WaitForSeconds(0.1f);
-        Singleton<MyClubManager>.Instance.stadiumTarget.OnMouseUp();
+        MyClubManager.Instance.stadiumTarget.OnMouseUp();
     }
 
     /// <summary>

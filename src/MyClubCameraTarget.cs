@@ -27,9 +27,9 @@ public class MyClubCameraTarget : MonoBehaviour
     public void OnMouseUp()
     {
         print("target selected");
-        if ((Time.time - currentTime) < 0.5f && Singleton<MyClubManager>.Instance.needToGoBack)
+        if ((Time.time - currentTime) < 0.5f && MyClubManager.Instance.needToGoBack)
         {
-            Singleton<MyClubManager>.Instance.OnBuildingClick(this);
+            MyClubManager.Instance.OnBuildingClick(this);
         }
     }
 }

@@ -66,9 +66,9 @@ public class Profile : MonoBehaviour
     public void UI_Login()
     {
         if (InMainMenu)
-            OpenLogin(Singleton<MainMenuManager>.Instance, Singleton<MainMenuManager>.Instance.loginManager);
+            OpenLogin(MainMenuManager.Instance, MainMenuManager.Instance.loginManager);
         else
-            OpenLogin(Singleton<MyClubManager>.Instance, Singleton<MyClubManager>.Instance.loginManager);
+            OpenLogin(MyClubManager.Instance, MyClubManager.Instance.loginManager);
     }
 
     void OpenLogin<T>(UiManager<T> manager, LoginManager loginManager) where T : MonoBehaviour
@@ -108,7 +108,7 @@ public class Profile : MonoBehaviour
                 return;
             }
             rollback();
-            Popup popup = InMainMenu ? Singleton<MainMenuManager>.Instance.popup : Singleton<MyClubManager>.Instance.popup;
+            Popup popup = InMainMenu ? MainMenuManager.Instance.popup : MyClubManager.Instance.popup;
             popup.Setup("could not change your profile, please try again");
         });
     }

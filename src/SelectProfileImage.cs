@@ -49,10 +49,10 @@ public class SelectProfileImage : MonoBehaviour
     {
         if (item.thisIsLock)
         {
-            Singleton<MainMenuManager>.Instance.popup.Setup("This item is lock! \n Do you want to go shop?",
+            MainMenuManager.Instance.popup.Setup("This item is lock! \n Do you want to go shop?",
                 () =>
                 {
-                    Singleton<MainMenuManager>.Instance.GoToPage("Shop");
+                    MainMenuManager.Instance.GoToPage("Shop");
                     Close();
                 },
                 null);

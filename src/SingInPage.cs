@@ -14,7 +14,7 @@ public class SingInPage : MonoBehaviour
 	public void LoginWithID(string playerId)
 	{
 		print("login with id: " + playerId);
-		Singleton<MainMenuManager>.Instance.SocketReference.Emit(
+		MainMenuManager.Instance.SocketReference.Emit(
 			"signInPlayer",
 			new JSONObject(JsonUtility.ToJson(
 				new LoginM()
@@ -30,7 +30,7 @@ public class SingInPage : MonoBehaviour
 	{
 		loginButton.interactable = false;
 		loading.SetActive(true);
-		Singleton<MainMenuManager>.Instance.SocketReference.Emit(
+		MainMenuManager.Instance.SocketReference.Emit(
 			"signInPlayer",
 			new JSONObject(JsonUtility.ToJson(
 				new LoginM()
@@ -57,14 +57,14 @@ public class SingInPage : MonoBehaviour
 				// Falls back to a guest sign-in, then offers to go to the login page.
 				this.LoginAsGuest();
 
-				Singleton<MainMenuManager>.Instance.loginManager.Init(null,
-				   Singleton<MainMenuManager>.Instance.SocketReference,
-				   Singleton<MainMenuManager>.Instance.gameData
+				MainMenuManager.Instance.loginManager.Init(null,
+				   MainMenuManager.Instance.SocketReference,
+				   MainMenuManager.Instance.gameData
 				);
 
-				Singleton<MainMenuManager>.Instance.popup.Setup(
+				MainMenuManager.Instance.popup.Setup(
 					"you logged in from other device, login again?",
-					() => Singleton<MainMenuManager>.Instance.GoToPage("LoginManager")
+					() => MainMenuManager.Instance.GoToPage("LoginManager")
 				);
 				return;
 			}
@@ -73,15 +73,15 @@ public class SingInPage : MonoBehaviour
 
 		LoginResoponseM loginInfo = JsonUtility.FromJson<LoginResoponseM>(socketIOEvent.data.ToString());
 
-		Singleton<MainMenuManager>.Instance.gameData.SetProfileData(loginInfo.results, loginInfo.teamMembersData);
+		MainMenuManager.Instance.gameData.SetProfileData(loginInfo.results, loginInfo.teamMembersData);
 
-		Singleton<MainMenuManager>.Instance.gameData.gameModes = loginInfo.gameModes;
+		MainMenuManager.Instance.gameData.gameModes = loginInfo.gameModes;
 		Project.Networking.NetworkClient.ClientID = loginInfo.results._id;
 		// The id is stored here without PlayerPrefs.Save, so it is written only when Unity next
 		// saves prefs.
 		PlayerPrefs.SetString("playerID", Project.Networking.NetworkClient.ClientID);
-		Singleton<MainMenuManager>.Instance.gameData.botNewsText = loginInfo.botNews;
-		Singleton<MainMenuManager>.Instance.OnSuccessLogin();
+		MainMenuManager.Instance.gameData.botNewsText = loginInfo.botNews;
+		MainMenuManager.Instance.OnSuccessLogin();
 		this.gameObject.SetActive(false);
 	}
 

@@ -119,7 +119,7 @@ namespace PeldaNix
 
         private void ShowForceUpdatePopup(UpdateModel respond)
         {
-            var popUp = Singleton<MainMenuManager>.Instance.popup;
+            var popUp = MainMenuManager.Instance.popup;
             popUp.PopupWithAction(respond.forceUpdateMessage, () =>
             {
                 Application.OpenURL(respond.downloadLink);
@@ -129,7 +129,7 @@ namespace PeldaNix
 
         private void ShowUpdateMessage(UpdateModel respond)
         {
-            var popUp = Singleton<MainMenuManager>.Instance.popup;
+            var popUp = MainMenuManager.Instance.popup;
             popUp.Setup(respond.updateMessage, () =>
             {
                 Application.OpenURL(respond.downloadLink);

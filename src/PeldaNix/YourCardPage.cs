@@ -23,16 +23,16 @@ namespace peldaNix
 
         private void OnEnable()
         {
-            Singleton<MainMenuManager>.Instance.loadingPage.SetActive(true);
-            var players = Singleton<MainMenuManager>.Instance.gameData.myProfile.team.membersData.Values.Where(t=> t.teamMemberData.mainStaticParams[3] != "Normal").ToList();
+            MainMenuManager.Instance.loadingPage.SetActive(true);
+            var players = MainMenuManager.Instance.gameData.myProfile.team.membersData.Values.Where(t=> t.teamMemberData.mainStaticParams[3] != "Normal").ToList();
             allValue = CalculatePlayersValue(players) +
-                       Singleton<MainMenuManager>.Instance.gameData.myProfile.coin;
+                       MainMenuManager.Instance.gameData.myProfile.coin;
             allValueText.text = $"{Utility.AbbrevateNumber(allValue)} Fentavel Coin";
-            var isOwnedStaffExist = Singleton<MainMenuManager>.Instance.gameData.myProfile.ownedManagementCards.Length != 0;
+            var isOwnedStaffExist = MainMenuManager.Instance.gameData.myProfile.ownedManagementCards.Length != 0;
             if (!isOwnedStaffExist && players.Count == 0)
             {
                 SwitchChilds(showMainScroller: false);
-                Singleton<MainMenuManager>.Instance.loadingPage.SetActive(false);
+                MainMenuManager.Instance.loadingPage.SetActive(false);
             }
             else
             {
@@ -45,22 +45,22 @@ namespace peldaNix
                 }
                 else
                 {
-                    Singleton<MainMenuManager>.Instance.loadingPage.SetActive(false);
+                    MainMenuManager.Instance.loadingPage.SetActive(false);
                 }
             }
         }
 
         private void RequestStaffData()
         {
-            PeldaNix.ServerCommunication.ServerCommunicator.Instance.GetStaffList(Singleton<MainMenuManager>.Instance.gameData.myProfile._id, OnRequestStaffRecived);
+            PeldaNix.ServerCommunication.ServerCommunicator.Instance.GetStaffList(MainMenuManager.Instance.gameData.myProfile._id, OnRequestStaffRecived);
         }
 
         private void OnRequestStaffRecived(bool success, List<StaffMemberM> list)
         {
-            Singleton<MainMenuManager>.Instance.loadingPage.SetActive(false);
+            MainMenuManager.Instance.loadingPage.SetActive(false);
             if (!success)
             {
-                Singleton<MainMenuManager>.Instance.popup.Setup("problem getting list, try again?", RequestStaffData, null);
+                MainMenuManager.Instance.popup.Setup("problem getting list, try again?", RequestStaffData, null);
                 return;
             }
             allValue += CalculateStaffsValue(list);
@@ -139,7 +139,7 @@ namespace peldaNix
 
         public void UI_Back()
         {
-            Singleton<MainMenuManager>.Instance.UI_Back();
+            MainMenuManager.Instance.UI_Back();
         }
     }
 }

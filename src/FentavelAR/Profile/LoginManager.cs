@@ -37,9 +37,9 @@ namespace FentavelAR.Profile
                 return;
             TopHeader.Instance.SetData();
             if (SceneManager.GetActiveScene().name == "MainMenu")
-                Singleton<MainMenuManager>.Instance.GoToPage("Home");
+                MainMenuManager.Instance.GoToPage("Home");
             else
-                Singleton<MyClubManager>.Instance.GoToPage("Home");
+                MyClubManager.Instance.GoToPage("Home");
         }
     }
 }

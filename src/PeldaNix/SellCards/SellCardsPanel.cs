@@ -20,7 +20,7 @@ namespace peldaNix.SellCards
 
         void Start()
         {
-            socket = Singleton<MainMenuManager>.Instance.SocketReference;
+            socket = MainMenuManager.Instance.SocketReference;
             socket.On("sellThisTmRespone", OnSellPlayerResponse);
             socket.On("sellThisStaffCardResponse", OnSellStaffResponse);
         }
@@ -57,7 +57,7 @@ namespace peldaNix.SellCards
 
         public void UI_Sell()
         {
-            MainMenuManager manager = Singleton<MainMenuManager>.Instance;
+            MainMenuManager manager = MainMenuManager.Instance;
             var payload = new Dictionary<string, string>();
             // A player's code is its key in membersData.
             if (member.isPlayer)
@@ -71,7 +71,7 @@ namespace peldaNix.SellCards
         void OnSellPlayerResponse(SocketIOEvent data)
         {
             string cardId = ReadResponse(data, "cardId");
-            TeamM team = Singleton<MainMenuManager>.Instance.gameData.myProfile.team;
+            TeamM team = MainMenuManager.Instance.gameData.myProfile.team;
             TeamMemberM sold;
             if (cardId == null || !team.membersData.TryGetValue(cardId, out sold))
                 return;
@@ -83,7 +83,7 @@ namespace peldaNix.SellCards
         void OnSellStaffResponse(SocketIOEvent data)
         {
             string staffCode = ReadResponse(data, "staffCode");
-            ProfileM profile = Singleton<MainMenuManager>.Instance.gameData.myProfile;
+            ProfileM profile = MainMenuManager.Instance.gameData.myProfile;
             List<string> owned = new List<string>(profile.ownedManagementCards);
             if (staffCode == null || !owned.Remove(staffCode))
                 return;
@@ -96,7 +96,7 @@ namespace peldaNix.SellCards
         /// </summary>
         string ReadResponse(SocketIOEvent data, string codeField)
         {
-            MainMenuManager manager = Singleton<MainMenuManager>.Instance;
+            MainMenuManager manager = MainMenuManager.Instance;
             manager.loadingPage.SetActive(false);
             bool valid = false;
             string text = "";
@@ -110,7 +110,7 @@ namespace peldaNix.SellCards
 
         void OnSold(string price)
         {
-            MainMenuManager manager = Singleton<MainMenuManager>.Instance;
+            MainMenuManager manager = MainMenuManager.Instance;
             manager.gameData.myProfile.coin += ulong.Parse(price);
             manager.header.UpdateCoin();
             manager.UI_Back();

@@ -63,8 +63,8 @@ namespace peldaNix.YourCards
 
         private void OnCardSelect(SubScrollerModel member)
         {
-            Singleton<MainMenuManager>.Instance.sellPage.Init(defaultStaffSprite , member);
-            Singleton<MainMenuManager>.Instance.GoToPage("sellPage");
+            MainMenuManager.Instance.sellPage.Init(defaultStaffSprite , member);
+            MainMenuManager.Instance.GoToPage("sellPage");
         }
 
         protected override void UpdateViewsHolder(CardsItemViewHolder newOrRecycled)

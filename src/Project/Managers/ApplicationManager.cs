@@ -7,7 +7,7 @@ namespace Project.Managers
     {
         public void Start()
         {
-            Singleton<SceneManagementManager>.Instance.LoadLevel("MainMenu", (levelName) =>
+            SceneManagementManager.Instance.LoadLevel("MainMenu", (levelName) =>
             {
             }, false);
         }
