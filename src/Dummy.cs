@@ -18,17 +18,17 @@ public class Dummy : MonoBehaviour
     {
         if (Input.GetKeyUp(KeyCode.Space))
         {
-            var v = FindObjectOfType<SocketIOComponent>();
-            v.Close();
+            var socket = FindObjectOfType<SocketIOComponent>();
+            socket.Close();
             // The network object is destroyed before the reload so the next load of scene 0 can
             // start a new one.
-            Destroy(v.GetComponentInParent<NetworkController>().gameObject);
+            Destroy(socket.GetComponentInParent<NetworkController>().gameObject);
             SceneManager.LoadScene(0);
         }
         if(Input.GetKeyUp(KeyCode.K))
         {
-            var v = FindObjectOfType<SocketIOComponent>();
-            v.Emit("killGame");
+            var socket = FindObjectOfType<SocketIOComponent>();
+            socket.Emit("killGame");
             print("requested to kill");
         }
     }

@@ -23,9 +23,9 @@ public class GameModePage : SerializedMonoBehaviour
         var gameModes = MainMenuManager.Instance.gameData.gameModes;
         for (int i = 0; i < gameModes.Length; i++)
         {
-            var thisG = Instantiate(gameModeItem, itemsRoot);
+            var item = Instantiate(gameModeItem, itemsRoot);
             // Every mode type must be a key in gameModeImages, or the lookup throws.
-            thisG.Setup(gameModeImages[gameModes[i].type], gameModes[i].coin, i, StartThisGameMode);
+            item.Setup(gameModeImages[gameModes[i].type], gameModes[i].coin, i, StartThisGameMode);
         }
     }
 

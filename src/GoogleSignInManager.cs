@@ -166,10 +166,10 @@ public class GoogleSignInManager : MonoBehaviour
 		}
 
 		// Stays -1 if the reply carries no referral code field.
-		int refRef = -1;
-		data.data.GetField(ref refRef, "ownRefrralCode");
-		gameData.myProfile.ownRefrralCode = refRef.ToString();
-		print("refCode: " + refRef);
+		int ownRefCode = -1;
+		data.data.GetField(ref ownRefCode, "ownRefrralCode");
+		gameData.myProfile.ownRefrralCode = ownRefCode.ToString();
+		print("refCode: " + ownRefCode);
 
 		gameData.myProfile.email = this.email;
 		// Finishes as successful whatever the referral reply says; the result is ignored.

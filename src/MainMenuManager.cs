@@ -274,19 +274,19 @@ public class MainMenuManager : UiManager<MainMenuManager>
         yield return new WaitForEndOfFrame();
         SocketReference.Off("teamData", OnGetTMsData);
         SocketReference.On("teamData", OnGetTMsData);
-        string iD = PlayerPrefs.GetString("playerID");
+        string playerId = PlayerPrefs.GetString("playerID");
         mainCanvas.worldCamera = Camera.main;
         print("connected: " + SocketReference.IsConnected);
         // PlayerPrefs returns "" when no playerID is stored. In that case sign-in goes through the
         // guest path, otherwise through the stored id.
-        if (iD == "")
+        if (playerId == "")
         {
             connectLoading.SetActive(false);
             signInPage.LoginAsGuest();
         }
         else
         {
-            signInPage.LoginWithID(iD);
+            signInPage.LoginWithID(playerId);
         }
     }
 }

@@ -28,17 +28,17 @@ public class SelectProfileImage : MonoBehaviour
         }
         for (int i = 0; i < images.Count; i++)
         {
-            ProfileImageItem thisI = Instantiate(imageItem, root);
+            ProfileImageItem item = Instantiate(imageItem, root);
             bool isLock = true;
             // An index found in ownedItems is not locked.
             if (ownedItems.Contains(i))
             {
                 isLock = false;
             }
-            thisI.Setup(images[i], i, isLock, OnItemClick);
+            item.Setup(images[i], i, isLock, OnItemClick);
             if (i == selectedItem)
             {
-                thisI.Select();
+                item.Select();
             }
         }
     }

@@ -120,9 +120,9 @@ public class TopHeader : MonoBehaviour
         // Past the wrap point the text jumps back to x = 0 and scrolls again.
         if (newsText.rectTransform.anchoredPosition.x < offScreenNewsPoint)
         {
-            var pos2 = newsText.rectTransform.anchoredPosition;
-            pos2.x = 0f;
-            newsText.rectTransform.anchoredPosition = pos2;
+            var position = newsText.rectTransform.anchoredPosition;
+            position.x = 0f;
+            newsText.rectTransform.anchoredPosition = position;
         }
     }
 

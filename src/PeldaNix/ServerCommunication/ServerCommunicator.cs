@@ -44,8 +44,7 @@ namespace PeldaNix.ServerCommunication
 
         internal void GetUpdates(Action<bool, UpdateModel> onFinishAction)
         {
-            bool forAndroid = true;
-            forAndroid = Application.platform == RuntimePlatform.Android;
+            bool forAndroid = Application.platform == RuntimePlatform.Android;
 
             string requestUrl = $"{updateLink}?forAndroid={forAndroid}";
 
@@ -84,10 +83,10 @@ namespace PeldaNix.ServerCommunication
                     return;
                 }
 
-                List<StaffMemberM> cupMatchesList;
+                List<StaffMemberM> staffList;
                 try
                 {
-                    cupMatchesList = JsonConvert.DeserializeObject<List<StaffMemberM>>(wtext);
+                    staffList = JsonConvert.DeserializeObject<List<StaffMemberM>>(wtext);
                 }
                 catch (Exception ex)
                 {
@@ -96,7 +95,7 @@ namespace PeldaNix.ServerCommunication
                     return;
                 }
 
-                onFinishedAction(true, cupMatchesList);
+                onFinishedAction(true, staffList);
             });
         }
     }
