@@ -85,7 +85,6 @@ public class DefaultPlayersImageChecker : MonoBehaviour
         using (var www = UnityWebRequest.Get(imageLink))
         {
             www.useHttpContinue = false;
-            var dowloadHandler = new DownloadHandlerTexture(false);
             yield return www.SendWebRequest();
             if (www.isNetworkError || www.isHttpError)
             {

@@ -44,8 +44,7 @@ public class LeaderBoardPage : MonoBehaviour
 
 	void OnScoreBoardRespond(SocketIO.SocketIOEvent data)
 	{
-		LeaderRespondModel leaderB = JsonUtility.FromJson<LeaderRespondModel>(data.data.ToString());
-		InitList(leaderB);
+		InitList(JsonUtility.FromJson<LeaderRespondModel>(data.data.ToString()));
 	}
 
 	private void InitList(LeaderRespondModel leaderBoardModel)

@@ -72,7 +72,7 @@ public class TeamMemberViewHolder : MonoBehaviour
         }
         nameText.color = tColor;
 
-        interactable = type == ViewType.disable ? false : true;
+        interactable = type != ViewType.disable;
         currentType = type;
     }
 
