@@ -74,7 +74,8 @@ public class MatchSelect : MonoBehaviour
 
     /// <summary>
     /// Every card is reset below the centre, scaled out and turned at random, then flown to x =
-    /// -350, 0, 350 and turned upright over 0.7 s. Clicks stay blocked until the 0.4 s move ends.
+    /// -cardsPos, 0, cardsPos and turned upright over 0.7 s. Clicks stay blocked until the 0.4 s
+    /// move ends.
     /// </summary>
     IEnumerator CardsAnim()
     {
@@ -100,9 +101,9 @@ public class MatchSelect : MonoBehaviour
         cards[1].transform.localScale = Vector3.one;
         cards[2].transform.localScale = Vector3.one;
 
-        cards[0].GetComponent<RectTransform>().DOAnchorPos(new Vector2(-350,0), animTime);
+        cards[0].GetComponent<RectTransform>().DOAnchorPos(new Vector2(-cardsPos,0), animTime);
         cards[1].GetComponent<RectTransform>().DOAnchorPos(new Vector2(0,0), animTime);
-        cards[2].GetComponent<RectTransform>().DOAnchorPos(new Vector2(350,0), animTime);
+        cards[2].GetComponent<RectTransform>().DOAnchorPos(new Vector2(cardsPos,0), animTime);
 
         cards[0].transform.DOLocalRotate(Vector3.zero, animTime+0.3f);
         cards[1].transform.DOLocalRotate(Vector3.zero, animTime + 0.3f);
