@@ -53,12 +53,11 @@ public class LeaderBoardPage : MonoBehaviour
 		{
 			LeaderBoardSubItem item = leaderBoardModel.top[i];
 
-			// Rows are created only when needed and reused on later replies, shown again if hidden.
+			// Rows are created only when needed and reused on later replies.
 			if (loadedItems.Count <= i)
 			{
 				loadedItems.Add(Instantiate(prefab, contentsTransform));
 			}
-			loadedItems[i].gameObject.SetActive(true);
 			loadedItems[i].Init(item, leaderBoardModel.allCityMembers, leaderBoardModel.allDivisionMembers, leaderBoardModel.allCountryMembers);
 		}
 
